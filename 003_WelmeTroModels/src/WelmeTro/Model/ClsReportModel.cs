@@ -1,0 +1,10 @@
+namespace WelmeTro.Model
+{
+    /// <summary>
+    /// Declared with no members.
+    /// </summary>
+    class clsReportModel
+    {
+       
+    }
+}
