@@ -6,6 +6,7 @@ using System.Net;
 using System.Text;
 using System.Xml.Linq;
 using System.Data;
+using WelmeTro;
 
 
 namespace CommonClass

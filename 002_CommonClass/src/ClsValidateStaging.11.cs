@@ -5,7 +5,7 @@ using System.Xml.Linq;
 
 namespace CommonClass
 {
-    public class ClsValidateStaging
+    public partial class ClsValidateStaging
     {
         /// <summary>
         /// Returns true only when at least one mismatch was found and the error file was written.

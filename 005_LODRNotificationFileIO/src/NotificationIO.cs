@@ -582,7 +582,7 @@ namespace LODRNotificationFileIO
                 return userName;
             }
 
-            var user = (from usr in ClsParallelFileOperations.GetXDocument(dbPath + "XML_User.xml").Descendants("Row")
+            var user = (from usr in ParallalOperations.GetXDocument(dbPath + "XML_User.xml").Descendants("Row")
                         where usr.Attribute("LoginId").Value == loginId && usr.Attribute("Status").Value.ToLower() == "true"
                         select usr).FirstOrDefault();
 

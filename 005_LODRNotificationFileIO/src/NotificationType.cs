@@ -15,6 +15,7 @@ namespace LODRNotificationFileIO
         AccLock,
         EditUser,
         EditUserDept,
-        MasterUpload
+        MasterUpload,
+        ReminderEmail
     }
 }

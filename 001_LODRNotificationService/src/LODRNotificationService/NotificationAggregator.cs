@@ -126,10 +126,10 @@ namespace LODRNotificationService
             int maxVal = 0;
             try
             {
-                IEnumerable<XElement> activeAndWantNotificationUsers = ClsParallelFileOperations.GetXDocument(dbPath + "XML_User.xml").Root.Elements("Row").
+                IEnumerable<XElement> activeAndWantNotificationUsers = ParallalOperations.GetXDocument(dbPath + "XML_User.xml").Root.Elements("Row").
                 Where(ce => ce.Attribute("Status").Value.ToLower() == "true");
 
-                IEnumerable<XElement> xUserNotificationList = ClsParallelFileOperations.GetXDocument(dbPath + "UserNotificationDetails.xml").Root.Elements("Row")
+                IEnumerable<XElement> xUserNotificationList = ParallalOperations.GetXDocument(dbPath + "UserNotificationDetails.xml").Root.Elements("Row")
                                                                     .Where(un => un.Attribute("EmailNotificationEnabled").Value == "true");
 
                 int localInt = 0;
@@ -430,10 +430,10 @@ namespace LODRNotificationService
             XDocument xDocumentUserNotificationList = XDocument.Load(dbPath + "UserNotificationDetails.xml");
             IEnumerable<XElement> xUserNotificationList = xDocumentUserNotificationList.Root.Elements("Row");
 
-            IEnumerable<XElement> activeAndWantNotificationUsers = ClsParallelFileOperations.GetXDocument(dbPath + "XML_User.xml").Root.Elements("Row").
+            IEnumerable<XElement> activeAndWantNotificationUsers = ParallalOperations.GetXDocument(dbPath + "XML_User.xml").Root.Elements("Row").
                                                                 Where(ce => ce.Attribute("Status").Value.ToLower() == "true");
 
-            IEnumerable<XElement> activeCategories = ClsParallelFileOperations.GetXDocument(dbPath + "XML_Category.xml").Root.Elements("Row").
+            IEnumerable<XElement> activeCategories = ParallalOperations.GetXDocument(dbPath + "XML_Category.xml").Root.Elements("Row").
                                                             Where(ce => ce.Attribute("IsActive").Value.ToLower() == "true");
 
             foreach (XElement xElement in activeCategories)
@@ -478,7 +478,7 @@ namespace LODRNotificationService
         public List<DeptNotificationDetails> GetDeptDetailsList()
         {
             List<DeptNotificationDetails> deptDetailsList = new List<DeptNotificationDetails>();
-            foreach (XElement xDept in ClsParallelFileOperations.GetXDocument(dbPath + "XML_Dept.xml").Root.Elements("Row")
+            foreach (XElement xDept in ParallalOperations.GetXDocument(dbPath + "XML_Dept.xml").Root.Elements("Row")
                 .Where(d => d.Attribute("Status").Value.ToLower() == "true"))
             {
                 var dept = new DeptNotificationDetails();

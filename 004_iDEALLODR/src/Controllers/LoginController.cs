@@ -184,7 +184,7 @@ namespace iDEAL_LODR.Controllers
                         bool isError = true;
                         WelmeTro.ClsValidateData objClsValidation = new WelmeTro.ClsValidateData();
                         IEnumerable<XElement> validateRow = new List<XElement>();
-                        XDocument validateDoc = ClsParallelFileOperations.GetXDocument(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + "XML_ValidateMaster.xml");
+                        XDocument validateDoc = ParallalOperations.GetXDocument(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + "XML_ValidateMaster.xml");
                         validateRow = validateDoc.Element("Document").Elements("Row").Where(xUser =>
                                     xUser.Attribute("Menu").Value.ToUpper() == "LOGIN" && xUser.Attribute("Active").Value.ToUpper() == "TRUE");
                         foreach (XElement xRow in validateRow)
@@ -511,7 +511,7 @@ namespace iDEAL_LODR.Controllers
                         int iLength = 0;
                         WelmeTro.ClsValidateData objClsValidation = new WelmeTro.ClsValidateData();
                         IEnumerable<XElement> validateRow = new List<XElement>();
-                        XDocument validateDoc = ClsParallelFileOperations.GetXDocument(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + "XML_ValidateMaster.xml");
+                        XDocument validateDoc = ParallalOperations.GetXDocument(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + "XML_ValidateMaster.xml");
                         validateRow = validateDoc.Element("Document").Elements("Row").Where(xRole =>
                                     xRole.Attribute("Menu").Value.ToUpper() == "FORGOTPASSWORD" && xRole.Attribute("Active").Value.ToUpper() == "TRUE");
                         foreach (XElement xRow in validateRow)

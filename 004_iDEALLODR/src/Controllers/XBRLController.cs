@@ -251,10 +251,10 @@ namespace iDEAL_LODR.Controllers
                         LocFilePath = CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath").ToString() + Path.DirectorySeparatorChar + ObjReturns.PropPubIntId + "\\Staging.xml";
                         try
                         {
-                            mtx = ClsParallelFileOperations.AcquireMutex(LocFilePath);
+                            mtx = ParallalOperations.AcquireMutex(LocFilePath);
                             if (File.Exists(LocFilePath))
                             {
-                                mtx = ClsParallelFileOperations.AcquireMutex(LocFilePath);
+                                mtx = ParallalOperations.AcquireMutex(LocFilePath);
                                 File.Delete(LocFilePath);
                             }
                         }
@@ -265,7 +265,7 @@ namespace iDEAL_LODR.Controllers
                         finally
                         {
                             stagingDoc.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath").ToString() + Path.DirectorySeparatorChar + ObjReturns.PropPubIntId + "\\Staging.xml");
-                            ClsParallelFileOperations.ReleaseMutex(mtx);
+                            ParallalOperations.ReleaseMutex(mtx);
                         }
                         new ClsInstanceLog().FunPubUpdateStatus(1, ObjInstanceLog.FormId, ObjInstanceLog.DTC, null);
                     }
