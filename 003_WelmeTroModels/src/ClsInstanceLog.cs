@@ -220,10 +220,10 @@ namespace WelmeTro.Models
         /// and ReportingDate into static members of ClsCRILCValidation, not into the returned
         /// instance. With no match, XEleRow stays null and the next line throws.
         /// </summary>
-        public CRILC_ValidationModel.ClsCRILCValidation SelectForCRILCValidation(string ErrorDoc,string FormId)
+        public ClsCRILCValidation SelectForCRILCValidation(string ErrorDoc,string FormId)
         {
             XElement XEleRow = null;
-            CRILC_ValidationModel.ClsCRILCValidation ObjCRILC = new CRILC_ValidationModel.ClsCRILCValidation();
+            ClsCRILCValidation ObjCRILC = new ClsCRILCValidation();
             string strReportingDate = string.Empty;
 
             XDocument XDoc = FunPriLoadInstanceLogXml();
@@ -238,8 +238,8 @@ namespace WelmeTro.Models
 
             // DateTime.Parse reads the stored "dd-MMM-yyyy hh:mm:ss tt" text using the current
             // culture. Month abbreviations from another culture would fail to parse.
-            CRILC_ValidationModel.ClsCRILCValidation.LogDTC = DateTime.Parse(XEleRow.Attribute("DTC").Value);
-            CRILC_ValidationModel.ClsCRILCValidation.ReportingDate = DateTime.Parse(XEleRow.Attribute("ReportingDate").Value);
+            ClsCRILCValidation.LogDTC = DateTime.Parse(XEleRow.Attribute("DTC").Value);
+            ClsCRILCValidation.ReportingDate = DateTime.Parse(XEleRow.Attribute("ReportingDate").Value);
 
             return ObjCRILC;
         }
