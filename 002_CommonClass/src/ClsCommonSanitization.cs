@@ -67,7 +67,7 @@ namespace CommonClass
             return r.IsMatch(panNumber);
         }
         //Method to Validate Input 
-        public static bool ValidateInput(string input, bool allowAlpha, bool allowNumeric, bool allowDecimal, bool allowalphaNumeric)
+        public static bool ValidateInput(string input, bool allowAlpha = false, bool allowNumeric = false, bool allowDecimal = false, bool allowalphaNumeric = false)
         {
             input = input.Trim();
             var pattern = @"^[\sA-Za-z0-9().&-]*$";

@@ -3,7 +3,7 @@ using System.Xml.Linq;
 using LODRNotificationFileIO;
 using Xunit;
 
-namespace Program.Tests
+namespace LODR.Tests
 {
     public class NotificationQueueTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace Program.Tests
+namespace LODR.Tests
 {
     /// <summary>
     /// Lays a fresh copy of the project's Repository/ folder where the tests' settings point

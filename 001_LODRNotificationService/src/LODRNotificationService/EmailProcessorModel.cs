@@ -224,11 +224,14 @@ namespace LODRNotificationService
                 printInvalidReason = string.Empty;
                 using (SmtpClient smpt = new SmtpClient(smtpServerSettings.ServerAddress, smtpServerSettings.ServerPort))
                 {
-                    // These client settings are fixed regardless of the EnableSsl and
-                    // UseDefaultCredentials values read from config.
-                    smpt.UseDefaultCredentials = false;
-                    smpt.EnableSsl = true;
-                    smpt.Credentials = new NetworkCredential(emailSenderSettings.UserEmailId, emailSenderSettings.UserPassword);
+                    // These client settings follow the EnableSsl and UseDefaultCredentials values
+                    // read from config; the sender's credentials are given unless DisableCredentials.
+                    smpt.UseDefaultCredentials = smtpServerSettings.UseDefaultCredentials;
+                    smpt.EnableSsl = smtpServerSettings.EnableSsl;
+                    if (!smtpServerSettings.DisableCredentials)
+                    {
+                        smpt.Credentials = new NetworkCredential(emailSenderSettings.UserEmailId, emailSenderSettings.UserPassword);
+                    }
 
                     try
                     {
@@ -262,7 +265,7 @@ namespace LODRNotificationService
                 }
                 // RepositoryPath is concatenated directly, so it must end with a backslash or the
                 // folder name runs into it.
-                var folderPath = Config.Get("RepositoryPath") + @"Logger\EmailPrint\" + emailData.EmailType.ToString();
+                var folderPath = Config.Get("RepositoryPath") + @"Logger/EmailPrint/" + emailData.EmailType.ToString();
                 if (!Directory.Exists(folderPath))
                 {
                     Directory.CreateDirectory(folderPath);

@@ -610,7 +610,7 @@ namespace iDEAL_LODR.Controllers
                                                 }
                                                 else
                                                 {
-                                                    related_party.SOLLERA_ACM_APPROVAL = doubleValue;
+                                                    related_party.RIL_ACM_APPROVAL = doubleValue;
                                                 }
                                             }
                                             else
@@ -1258,7 +1258,7 @@ namespace iDEAL_LODR.Controllers
                     var relatedPartyTemplate = System.IO.Path.Combine(repoPath, "RelatedPartyContent.xlsx");
                     FileInfo fileInfo = new FileInfo(relatedPartyTemplate);
                     var exportData = models.Select(x => new { x.SR_NO, x.PARTY_ENTITY_CODE, x.NAME_OF_PARTY, x.PARTY_PAN, x.COUNTERPARTY_ENTITY_CODE, x.NAME_OF_COUNTERPARTY, x.COUNTERPARTY_PAN, x.RELATION_OF_COUNTERPARTY, x.TYPE_OF_RELATED_PARTY_TRANSACTION, x.DETAIL_OF_RELATED_PARTY_TRANSACTION, x.VALUE_OF_RELATED_PARTY_TRANSACTION, x.REMARKS_ON_APPROVAL_BY_AUDIT_COMMITTE, x.VALUE_OF_TRANSACTION, x.OPENING_BAL, x.CLOSING_BAL, x.NATURE_OF_INDEBTNESS, x.DETAILS_OF_OTHER_DEBTNESS, x.COST, x.TENURE, x.NATURE, x.INTREST_RATE, x.TENURE_LOANS, x.SECURED_OR_UNSECURED, x.PURPOSE_OF_FUND_UTILISATION, x.NOTES, x.TRANSACTION_DATE, x.NATURE_OF_TRANSACTION, x.BASIC_OF_ALP, APPROVALS = x.APPROVAL_TYPE + "-" + x.APPROVAL_BY,APPROVAL_ID = x.APPROVAL_ID + "-" + x.APPROVAL_VALID_TILL,
-                        x.SOLLERA_ACM_APPROVAL, x.REIMBURSEMENT, x.ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME, x.APPROVAL_DATE, x.JUSTIFICATION_FOR_ALP, x.USER_ID })
+                        x.RIL_ACM_APPROVAL, x.REIMBURSEMENT, x.ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME, x.APPROVAL_DATE, x.JUSTIFICATION_FOR_ALP, x.USER_ID })
                         .ToList();
                     ExcelPackage.LicenseContext = LicenseContext.Commercial;
                     using (var package = new ExcelPackage(fileInfo))
@@ -1433,7 +1433,7 @@ namespace iDEAL_LODR.Controllers
                         party.REPORTING_DATE = REPORTING_DATE;
                         party.UPLOAD_DATE = Convert.ToString(row["UPLOAD_DATE"]);
                         party.RECORD_STATUS = Convert.ToInt32(row["RECORD_STATUS"]);
-                        party.SOLLERA_ACM_APPROVAL = Convert.ToInt32(row["SOLLERA_ACM_APPROVAL"]);
+                        party.RIL_ACM_APPROVAL = Convert.ToInt32(row["SOLLERA_ACM_APPROVAL"]);
                         party.VALUE_OF_RELATED_PARTY_TRANSACTION = Convert.ToDouble(row["VALUE_OF_RELATED_PARTY_TRANSACTION"]);
                         party.VALUE_OF_TRANSACTION = Convert.ToDouble(row["VALUE_OF_TRANSACTION"]);
                         party.REASON_FOR_REJECTION = Convert.ToString(row["REASON_FOR_REJECTION"]);
@@ -1529,7 +1529,7 @@ namespace iDEAL_LODR.Controllers
                         var UPLOADED_Date = DateTime.ParseExact(Convert.ToString(row["UPLOAD_DATE"]), "dd/MM/yyyy", CultureInfo.InvariantCulture);
                         party.UPLOAD_DATE = UPLOADED_Date.ToString();
                         party.RECORD_STATUS = Convert.ToInt32(row["RECORD_STATUS"]);
-                        party.SOLLERA_ACM_APPROVAL = Convert.ToInt32(row["SOLLERA_ACM_APPROVAL"]);
+                        party.RIL_ACM_APPROVAL = Convert.ToInt32(row["SOLLERA_ACM_APPROVAL"]);
                         party.VALUE_OF_RELATED_PARTY_TRANSACTION = Convert.ToDouble(row["VALUE_OF_RELATED_PARTY_TRANSACTION"]);
                         party.VALUE_OF_TRANSACTION = Convert.ToDouble(row["VALUE_OF_TRANSACTION"]);
                         party.REASON_FOR_REJECTION = Convert.ToString(row["REASON_FOR_REJECTION"]);

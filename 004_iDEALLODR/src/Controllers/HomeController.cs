@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
-using static Dbconnection.Oracledataacess;
 using iDEAL_LODR.Models;
 using WelmeTro.Models;
 using Newtonsoft.Json;

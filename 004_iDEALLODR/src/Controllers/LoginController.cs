@@ -614,7 +614,7 @@ namespace iDEAL_LODR.Controllers
                 }
 
                 //POST FIRING AUDIT LOG INSERTION.
-                ClsAudit objAudit = new ClsAudit(this.ControllerContext.RouteData.Values["Controller"].ToString(), ClsAudit.auditType.Edit, ObjLocChngPwdCol.loginId, "Change Password", null, null);
+                ClsAudit objAudit = new ClsAudit(this.ControllerContext.RouteData.Values["Controller"].ToString(), ClsAudit.auditType.Update, ObjLocChngPwdCol.loginId, "Change Password", null, null);
                 objAudit.FunPubInsertAudit();
 
 

@@ -1,4 +1,3 @@
-using DownloadShareholderInfo.Models;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
@@ -21,8 +20,6 @@ using System.Transactions;
 using WelmeTro.Models;
 using static CommonClass.ClsCommonMethods;
 using iDEAL_LODR.Models;
-using iDEAL_LODR.Service;
-using iDEAL_LODR.Services;
 using EnumsNET;
 using CommonClass;
 using IdealModel = iDEAL_LODR.Models;

@@ -12,7 +12,6 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 using Newtonsoft.Json;
 using CommonClass;
 using WelmeTro.Models;
-using iDEAL_LODR.App_Start;
 using WelmeTro;
 #endregion
 
@@ -191,7 +190,7 @@ namespace iDEAL_LODR.Controllers
 
                     string[] strAuditFieldName = { "ProviderId", "ProviderName", "ConnectionString", "ProviderType", "IsActive" };
                     string[] strAuditFieldValue = { ProviderId.ToString(), Obj.PropPubStrProviderName, Obj.PropPubStrConnectionString, Obj.PropPubStrProviderType, Obj.PropPubBoolIsActive.ToString() };
-                    new ClsAudit(ControllerContext.RouteData.Values["Controller"].ToString(), ClsAudit.auditType.update, HttpContext.Session.GetString("LoginId"), "Provider Updated ", strAuditFieldName, strAuditFieldValue).FunPubInsertAudit();
+                    new ClsAudit(ControllerContext.RouteData.Values["Controller"].ToString(), ClsAudit.auditType.Update, HttpContext.Session.GetString("LoginId"), "Provider Updated ", strAuditFieldName, strAuditFieldValue).FunPubInsertAudit();
                     return RedirectToAction("Provider", "Provider");
                 }
                 else

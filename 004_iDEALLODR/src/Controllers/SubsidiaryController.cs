@@ -1,4 +1,3 @@
-using AUTH;
 using CommonClass;
 using EnumsNET;
 using iDEAL_LODR.Helper;

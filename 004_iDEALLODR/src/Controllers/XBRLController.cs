@@ -15,14 +15,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using EnumsNET;
-using iDEAL.AUTH.Controllers;
-using iDEAL.AUTH.Models;
-using AUTH.Controllers;
-using AUTH.Models;
-using AUTH.Models.DbViewModel;
-using AUTH.Common;
-using AUTH.Models.ViewModel;
-using AUTH.Models.ViewModel.Common;
 using System.Net.NetworkInformation;
 using System.Text.RegularExpressions;
 using iDEAL_LODR.Models;
@@ -252,10 +244,10 @@ namespace iDEAL_LODR.Controllers
                         try
                         {
                             mtx = ParallalOperations.AcquireMutex(LocFilePath);
-                            if (File.Exists(LocFilePath))
+                            if (System.IO.File.Exists(LocFilePath))
                             {
                                 mtx = ParallalOperations.AcquireMutex(LocFilePath);
-                                File.Delete(LocFilePath);
+                                System.IO.File.Delete(LocFilePath);
                             }
                         }
                         catch (Exception ex)

@@ -1,5 +1,4 @@
 using CommonClass;
-using iDEAL_LODR.Services;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using System.Data;

@@ -112,5 +112,31 @@ namespace iDEAL_LODR.Helper
             [Description("NA")]
             NA = 3
         }
+
+        /// <summary>
+        /// MasterFlag values of the masters read by number.
+        /// </summary>
+        public enum MasterType
+        {
+            CurrencyRate = 2,
+            PartyDetails = 3,
+            RelatedParty = 4,
+            ToBeConsideredMaster = 7,
+            BasicofALPMaster = 8,
+            NatureOfTransactionMaster = 9
+        }
+
+        /// <summary>
+        /// Status of an instance log row; 9 and 11 count as submitted.
+        /// </summary>
+        public enum GenerationStatusId
+        {
+            InstanceGenerationFailed = 5,
+            ValidationError = 7,
+            ApprovedBySuperUser = 8,
+            ValidationSuccess = 9,
+            RenderingError = 10,
+            RenderingSuccess = 11
+        }
     }
 }
