@@ -60,9 +60,9 @@ namespace WelmeTro.Models
                 XDocument xdocUser = ParallalOperations.GetXDocument(userConfigFileName);
                 XElement xUserInfo = xdocUser.Element("Document").Elements("Row").Where(xUser =>
                 xUser.Attribute("LoginId").Value == loginId &&
-                xUser.Attribute("Password").Value == EncryptDecrypt.Encrypt(Password.Trim(), "<encryption-key>")).First();
+                xUser.Attribute("Password").Value == EncryptDecrypt.Encrypt(Password.Trim(), "<ENCRYPTION_KEY>")).First();
 
-                xUserInfo.SetAttributeValue("Password", EncryptDecrypt.Encrypt(NewPassword.Trim(), "<encryption-key>"));
+                xUserInfo.SetAttributeValue("Password", EncryptDecrypt.Encrypt(NewPassword.Trim(), "<ENCRYPTION_KEY>"));
 
                 string secondPassword = string.Empty;
                 string thirdPassword = string.Empty;
@@ -107,7 +107,7 @@ namespace WelmeTro.Models
                 //ignore maintaining password list for test password
                 if (Password.Trim() != "test123")
                 {
-                    xUserInfo.SetAttributeValue("SecondPassword", EncryptDecrypt.Encrypt(Password.Trim(), "<encryption-key>"));
+                    xUserInfo.SetAttributeValue("SecondPassword", EncryptDecrypt.Encrypt(Password.Trim(), "<ENCRYPTION_KEY>"));
                     xUserInfo.SetAttributeValue("ThirdPassword", secondPassword);
                     xUserInfo.SetAttributeValue("FourthPassword", thirdPassword);
                     xUserInfo.SetAttributeValue("FifthPassword", fourthPassword);
@@ -149,7 +149,7 @@ namespace WelmeTro.Models
                 {
                     Password = userInfo.Attribute("Password").Value;
                 }
-                userInfo.SetAttributeValue("Password", EncryptDecrypt.Encrypt(NewPassword.Trim(), "<encryption-key>"));
+                userInfo.SetAttributeValue("Password", EncryptDecrypt.Encrypt(NewPassword.Trim(), "<ENCRYPTION_KEY>"));
 
                 string secondPassword = string.Empty;
                 string thirdPassword = string.Empty;
@@ -191,7 +191,7 @@ namespace WelmeTro.Models
                 {
                     userInfo.Add(new XAttribute("FifthPassword", string.Empty));
                 }
-                if (EncryptDecrypt.Encrypt(Password.Trim(), "<encryption-key>") != "test123")
+                if (EncryptDecrypt.Encrypt(Password.Trim(), "<ENCRYPTION_KEY>") != "test123")
                 {
                     userInfo.SetAttributeValue("SecondPassword", Password);
                     userInfo.SetAttributeValue("ThirdPassword", secondPassword);
@@ -269,11 +269,11 @@ namespace WelmeTro.Models
                     xRowUser.Add(new XAttribute("FifthPassword", string.Empty));
                 }
 
-                if (xRowUser.Attribute("Password").Value == EncryptDecrypt.Encrypt(NewPassword.Trim(), "<encryption-key>") ||
-                 secondPassword == EncryptDecrypt.Encrypt(NewPassword.Trim(), "<encryption-key>") ||
-                 thirdPassword == EncryptDecrypt.Encrypt(NewPassword.Trim(), "<encryption-key>") ||
-                  fourthPassword == EncryptDecrypt.Encrypt(NewPassword.Trim(), "<encryption-key>") ||
-                  fivthPassword == EncryptDecrypt.Encrypt(NewPassword.Trim(), "<encryption-key>")
+                if (xRowUser.Attribute("Password").Value == EncryptDecrypt.Encrypt(NewPassword.Trim(), "<ENCRYPTION_KEY>") ||
+                 secondPassword == EncryptDecrypt.Encrypt(NewPassword.Trim(), "<ENCRYPTION_KEY>") ||
+                 thirdPassword == EncryptDecrypt.Encrypt(NewPassword.Trim(), "<ENCRYPTION_KEY>") ||
+                  fourthPassword == EncryptDecrypt.Encrypt(NewPassword.Trim(), "<ENCRYPTION_KEY>") ||
+                  fivthPassword == EncryptDecrypt.Encrypt(NewPassword.Trim(), "<ENCRYPTION_KEY>")
                  )
                 {
                     return true;

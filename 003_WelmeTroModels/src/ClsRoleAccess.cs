@@ -215,7 +215,7 @@ namespace WelmeTro.Models
         public IEnumerable<ClsRoleAccess> FunPubSelectAllActiveRoles()
         {
             // A role counts as active only when Status is exactly the lowercase text "true".
-            return from XDoc in XDocument.Load(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + @"\XML_Role.xml").Descendants("Row")
+            return from XDoc in XDocument.Load(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + @"/XML_Role.xml").Descendants("Row")
                    where XDoc.Attribute("Status").Value.ToString() == "true"
                    select new ClsRoleAccess()
                    {
@@ -227,7 +227,7 @@ namespace WelmeTro.Models
 
         public bool FunPubIsRolePresent(string CN)
         {
-            XDocument RoleXML = XDocument.Load(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + @"\XML_Role.xml");
+            XDocument RoleXML = XDocument.Load(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + @"/XML_Role.xml");
             try
             {
                 // First() throwing on no match is how an absent role is detected; the exception is
@@ -244,7 +244,7 @@ namespace WelmeTro.Models
         public bool FunPubRoleIdMatches(int UserRoleId, string CN)
         {
             bool Result = false;
-            XDocument RoleXML = XDocument.Load(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + @"\XML_Role.xml");
+            XDocument RoleXML = XDocument.Load(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + @"/XML_Role.xml");
             try
             {
                 // A missing name throws inside the try and yields false, the same as a name whose
@@ -267,7 +267,7 @@ namespace WelmeTro.Models
         }
         public int getRoleIdFromCn(string CN)
         {
-            XDocument RoleXML = XDocument.Load(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + @"\XML_Role.xml");
+            XDocument RoleXML = XDocument.Load(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + @"/XML_Role.xml");
             // Unlike the two checks above, an unknown name throws to the caller here.
             return int.Parse(RoleXML.Descendants("Row").Where(xele => xele.Attribute("Name").Value == CN).First().Attribute("RoleId").Value);
         }

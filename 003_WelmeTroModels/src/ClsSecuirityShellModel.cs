@@ -37,7 +37,7 @@ namespace WelmeTro.Models
         public void FunPubUpdateSecShell()
         {
             // Load Role XML Data file 
-            XDocument XDocRole = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml");
+            XDocument XDocRole = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml");
 
             // Getting the Role Node by the ID 
             XElement XElementRole = XDocRole.Descendants("Row").First(Rol => int.Parse(Rol.Attribute("RoleId").Value) == PropPubIntRoleId);
@@ -48,7 +48,7 @@ namespace WelmeTro.Models
                 // The administrator role only takes a new name. Its status and access rows are
                 // left as they are, because of the return below.
                 XElementRole.SetAttributeValue("Name", PropPubStrRoleStrName);
-                XDocRole.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml");
+                XDocRole.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml");
                 return;
             }
 
@@ -58,12 +58,12 @@ namespace WelmeTro.Models
                 XElementRole.SetAttributeValue("Status", PropPubBoolIsActive);
                 // The role file is saved before the access file is touched, so a failure in the
                 // access step still leaves the new name and status stored.
-                XDocRole.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml");
+                XDocRole.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml");
 
             }
 
             // Load Role Access XML Data file 
-            XDocument XDocRoleAccess = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_RoleAccess.xml");
+            XDocument XDocRoleAccess = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_RoleAccess.xml");
 
             // Delete Role Access based on role Id 
             XDocRoleAccess.Descendants("Row").Where(XRolAcc => int.Parse(XRolAcc.Attribute("RoleId").Value) == PropPubIntRoleId).Remove();
@@ -82,7 +82,7 @@ namespace WelmeTro.Models
                                                                              new XAttribute("HasApprove", RoleAcc.PropPubIntHasApprove)));
                                                                              
             }
-            XDocRoleAccess.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_RoleAccess.xml");
+            XDocRoleAccess.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_RoleAccess.xml");
         }
 
         public void FunPubInsertSecShell()
@@ -91,7 +91,7 @@ namespace WelmeTro.Models
             int Xint = FunPubIntmaxId();
 
             // Add new role to the role table 
-            XDocument XDocRole = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml");
+            XDocument XDocRole = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml");
 
             // The id is computed from a separate read of the file before this load, and the role
             // file is saved before any access rows are written.
@@ -99,10 +99,10 @@ namespace WelmeTro.Models
                                                                 new XAttribute("Name", PropPubStrRoleStrName),
                                                                 new XAttribute("Status", PropPubBoolIsActive)));
 
-            XDocRole.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml");
+            XDocRole.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml");
 
             // Add new access right to the role access table 
-            XDocument XDocRoleAccess = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_RoleAccess.xml");
+            XDocument XDocRoleAccess = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_RoleAccess.xml");
 
             foreach (ClsRoleAccess RoleAcc in PropPubEnRoleAccess)
             {
@@ -114,13 +114,13 @@ namespace WelmeTro.Models
                                                                              new XAttribute("HasApprove", RoleAcc.PropPubIntHasApprove)));
                                                                              
             }
-            XDocRoleAccess.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_RoleAccess.xml");
+            XDocRoleAccess.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_RoleAccess.xml");
         }
 
         public ClsSecuirityShellModel FunPubSelectSecShell(int ParamIntRoleId)
         {
             // Getting Role name 
-            ClsSecuirityShellModel ObjSecShell = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml").Descendants("Row").Where(Role => int.Parse(Role.Attribute("RoleId").Value) == ParamIntRoleId).Select(Role => new ClsSecuirityShellModel
+            ClsSecuirityShellModel ObjSecShell = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml").Descendants("Row").Where(Role => int.Parse(Role.Attribute("RoleId").Value) == ParamIntRoleId).Select(Role => new ClsSecuirityShellModel
             {
                 PropPubIntRoleId = ParamIntRoleId,
                 PropPubStrRoleStrName = Role.Attribute("Name").Value,
@@ -138,7 +138,7 @@ namespace WelmeTro.Models
 
         public int FunPubIntmaxId()
         {
-            XDocument XDocRole = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml");
+            XDocument XDocRole = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml");
 
             XElement XElementRole = new XElement("Document");
 
@@ -153,7 +153,7 @@ namespace WelmeTro.Models
         {
             // The file is loaded here once, but the projection runs on every enumeration, each
             // time building new models.
-            IEnumerable<ClsSecuirityShellModel> EnRole = from Role in XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml").Descendants("Row")
+            IEnumerable<ClsSecuirityShellModel> EnRole = from Role in XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml").Descendants("Row")
                                                          select new ClsSecuirityShellModel
                                                          {
                                                              PropPubIntRoleId = int.Parse(Role.Attribute("RoleId").Value),
@@ -167,7 +167,7 @@ namespace WelmeTro.Models
         public bool FunPubBoolGetRoleExist()
         {
             // Check name exist
-            int Xint = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml").Descendants("Row").Where(xRole => xRole.Attribute("Name").Value.ToString() == PropPubStrRoleStrName && (int.Parse(xRole.Attribute("RoleId").Value) != PropPubIntRoleId)).Count();
+            int Xint = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml").Descendants("Row").Where(xRole => xRole.Attribute("Name").Value.ToString() == PropPubStrRoleStrName && (int.Parse(xRole.Attribute("RoleId").Value) != PropPubIntRoleId)).Count();
             if (Xint > 0)
             {
                 return true;
@@ -181,13 +181,13 @@ namespace WelmeTro.Models
         public string FunPubStrGetRoleName(int RoleId)
         {
             // First throws when no role has this id.
-            string Xstr = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml").Descendants("Row").Where(xRole => int.Parse(xRole.Attribute("RoleId").Value) == RoleId).Select(xRole => xRole.Attribute("Name").Value).First();
+            string Xstr = XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml").Descendants("Row").Where(xRole => int.Parse(xRole.Attribute("RoleId").Value) == RoleId).Select(xRole => xRole.Attribute("Name").Value).First();
             return Xstr;
         }
 
         public IEnumerable<ClsSecuirityShellModel> FunPubSelectAllActiveRoles()
         {
-            IEnumerable<ClsSecuirityShellModel> EnRole = from Rol in XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"\XML_Role.xml").Descendants("Row")
+            IEnumerable<ClsSecuirityShellModel> EnRole = from Rol in XDocument.Load(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath") + @"/XML_Role.xml").Descendants("Row")
                                                          where Rol.Attribute("Status").Value.ToString() == "true"
                                                          select new ClsSecuirityShellModel
                                                          {

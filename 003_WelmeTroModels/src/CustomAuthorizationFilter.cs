@@ -36,7 +36,7 @@ public class CustomAuthorizationFilter : IAuthorizationFilter
             if (string.IsNullOrEmpty(userRole))
             {
                 _logger.Error("User role is not set.");
-                context.Result = new RedirectToActionResult("AccessDenied", "Index", null);
+                context.Result = new RedirectToActionResult("Index", "NoAccess", null);
                 return;
             }
             else
@@ -107,8 +107,7 @@ public class CustomAuthorizationFilter : IAuthorizationFilter
         }
 
         // Reached on both paths through the role check: an unknown role, or a known role whose
-        // list has no matching path. The empty-role case above redirects to Index/AccessDenied
-        // instead.
-        context.Result = new RedirectToActionResult("AccessDenied", "Account", null);
+        // list has no matching path. The empty-role case above goes to the same no-access page.
+        context.Result = new RedirectToActionResult("Index", "NoAccess", null);
     }
 }

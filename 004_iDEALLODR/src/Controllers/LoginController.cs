@@ -238,97 +238,7 @@ namespace iDEAL_LODR.Controllers
                             return View(obj);
                         }
 
-                        logger.Warning("User is Locked due to 5 unsuccessful attempts");
-                        logger.Information(StrLoginId, Config.Get("HOId"));
-
-                        ClsUserModel userObj = new ClsUserModel().FunPubSelectUserByLoginId(StrLoginId);
-                        var subsidaryIds = userObj.PubStrSubcidiaryId.Replace("|", ",");
-                        var subsidaryTypes = (HOId: Config.Get("HOId"), subsidaryIds: subsidaryIds);
-                        bool containsHOId = subsidaryTypes.subsidaryIds.Split(',').Contains(Config.Get("HOId"));
-
-                        var (listOrNot, has_entity, _) = ClsCommonMethods.FetchSubsidaryCount(Config.Get("HOId"), subsidaryTypes.subsidaryIds);
-                        bool hasListEntity = has_entity != null && has_entity.Rows.Count > 0;
-                        bool hasEntity = listOrNot != null && listOrNot.Rows.Count > 0;
-
-                        if (hasEntity)
-                        {
-                            bool isListed = listOrNot.Rows[0]["LISTED_ENTITY"]?.ToString()?.Trim().ToLower() == "yes";
-                            HttpContext.Session.SetString("isListed", isListed.ToString().ToLower());
-                        }
-
-                        var subsidaryType = (containsHOId, hasListEntity, hasEntity) switch
-                        {
-                            (true, _, _) => Config.Get("HOId"),
-                            (_, _, true) => "HO",
-                            (_, true, _) => "User",
-                            _ => "User"
-                        };
-                        strRole = subsidaryType;
-                        if (HttpContext.Session.GetString("LoggedInUsers") != null)
-                        {
-                            if (Convert.ToBoolean(HttpContext.Session.GetString("IsSessionFixation")))
-                            {
-                                RegenerateSessionID(HttpContext);
-                            }
-
-                            if (UserList == null)
-                            {
-                                UserList = new List<User>();
-                            }
-
-                            if (UserList.Where(x => x.UserID == Convert.ToString(StrLoginId.Trim())).Count() > 0)
-                            {
-                                UserList.Remove(UserList.Where(x => x.UserID == Convert.ToString(StrLoginId.Trim())).FirstOrDefault());
-                            }
-
-                            User item = new User();
-                            item.UserID = StrLoginId.Trim();
-                            item.GUID = Guid.NewGuid().ToString().Replace("-", "").ToUpper();
-                            UserList.Add(item);
-                            HttpContext.Session.SetString("UID", item.GUID);
-
-                            HttpContext.Session.SetString("LoggedInUsers", item.UserID);
-                            HttpContext.Session.SetString("UserName", userObj.PropPubStrName);
-
-                            HttpContext.Session.SetString("Role", strRole);
-                            HttpContext.Session.SetString("SubType", userObj.PubStrSubcidiaryId);
-
-                        }
-                        logger.Debug("Redirect from Login Post() method to Home/Index");
-                        HttpContext.Session.SetString("LoginId", StrLoginId.Trim());
-                        HttpContext.Session.SetString("SubType", userObj.PubStrSubcidiaryId);
-                        HttpContext.Session.SetString("Role", strRole);
-                        HttpContext.Session.SetString("UserName", userObj.PropPubStrName);
-                        HttpContext.Session.SetString("RoleId", Convert.ToString(userObj.PropPubIntRoleId));
-                        HttpContext.Session.SetString("LastLoginDT", userObj.PropPubStrLastLoginDateTime);
-                        HttpContext.Session.SetString("LastFailedLoginDT", userObj.PropPubStrLastFailedLoginDateTime);
-                        //Update Last Login Time.
-                        string strLoginDateTime = System.DateTime.Now.ToString("dd-MMM-yyyy hh:mm:ss tt");
-
-                        userObj.FunPubBoolUpdateLastLoginDateTime(strLoginDateTime, StrLoginId.Trim());
-
-                        IEnumerable<ClsRoleAccess> rData = new ClsRoleAccess().FunPubSelectAllActiveRoles();
-
-                        if (userObj.PropPubIntQuestionId == 0)
-                        {
-                            if (userObj.PropPubStrAnswer == string.Empty || userObj.PropPubStrAnswer == null)
-                            {
-                                TempData["Message"] = "You need to change current password.";
-                                logger.Information("Redirect from Login Post() method to User/ChangePasswordNewUser");
-                                return RedirectToAction("ChangePasswordNewUser", "User");
-                            }
-                        }
-
-                        if (strRole == Config.Get("HOId") || strRole=="HO")
-                        {
-                            logger.Information("Returning from LoginController Login Post() method.");
-                            return RedirectToAction("Index", "Home");
-                        }
-                        else
-                        {
-                            logger.Information("Returning from LoginController Login Post() method.");
-                            return RedirectToAction("IndexSub", "Home");
-                        }
+                        return CompleteSignIn(StrLoginId);
 
                     }
                     logger.Warning("User check failed for LoginId = {lid}", StrLoginId);
@@ -362,6 +272,107 @@ namespace iDEAL_LODR.Controllers
 
         }
 
+
+
+        /// <summary>
+        /// The steps of a sign-in once the user is known: role, session, last-login stamp and the
+        /// redirect to the home page. The SAML sign-in takes the same steps.
+        /// </summary>
+        protected IActionResult CompleteSignIn(string StrLoginId)
+        {
+            string strRole = "";
+            logger.Warning("User is Locked due to 5 unsuccessful attempts");
+            logger.Information(StrLoginId, Config.Get("HOId"));
+
+            ClsUserModel userObj = new ClsUserModel().FunPubSelectUserByLoginId(StrLoginId);
+            var subsidaryIds = userObj.PubStrSubcidiaryId.Replace("|", ",");
+            var subsidaryTypes = (HOId: Config.Get("HOId"), subsidaryIds: subsidaryIds);
+            bool containsHOId = subsidaryTypes.subsidaryIds.Split(',').Contains(Config.Get("HOId"));
+
+            var (listOrNot, has_entity, _) = ClsCommonMethods.FetchSubsidaryCount(Config.Get("HOId"), subsidaryTypes.subsidaryIds);
+            bool hasListEntity = has_entity != null && has_entity.Rows.Count > 0;
+            bool hasEntity = listOrNot != null && listOrNot.Rows.Count > 0;
+
+            if (hasEntity)
+            {
+                bool isListed = listOrNot.Rows[0]["LISTED_ENTITY"]?.ToString()?.Trim().ToLower() == "yes";
+                HttpContext.Session.SetString("isListed", isListed.ToString().ToLower());
+            }
+
+            var subsidaryType = (containsHOId, hasListEntity, hasEntity) switch
+            {
+                (true, _, _) => Config.Get("HOId"),
+                (_, _, true) => "HO",
+                (_, true, _) => "User",
+                _ => "User"
+            };
+            strRole = subsidaryType;
+            if (HttpContext.Session.GetString("LoggedInUsers") != null)
+            {
+                if (Convert.ToBoolean(HttpContext.Session.GetString("IsSessionFixation")))
+                {
+                    RegenerateSessionID(HttpContext);
+                }
+
+                if (UserList == null)
+                {
+                    UserList = new List<User>();
+                }
+
+                if (UserList.Where(x => x.UserID == Convert.ToString(StrLoginId.Trim())).Count() > 0)
+                {
+                    UserList.Remove(UserList.Where(x => x.UserID == Convert.ToString(StrLoginId.Trim())).FirstOrDefault());
+                }
+
+                User item = new User();
+                item.UserID = StrLoginId.Trim();
+                item.GUID = Guid.NewGuid().ToString().Replace("-", "").ToUpper();
+                UserList.Add(item);
+                HttpContext.Session.SetString("UID", item.GUID);
+
+                HttpContext.Session.SetString("LoggedInUsers", item.UserID);
+                HttpContext.Session.SetString("UserName", userObj.PropPubStrName);
+
+                HttpContext.Session.SetString("Role", strRole);
+                HttpContext.Session.SetString("SubType", userObj.PubStrSubcidiaryId);
+
+            }
+            logger.Debug("Redirect from Login Post() method to Home/Index");
+            HttpContext.Session.SetString("LoginId", StrLoginId.Trim());
+            HttpContext.Session.SetString("SubType", userObj.PubStrSubcidiaryId);
+            HttpContext.Session.SetString("Role", strRole);
+            HttpContext.Session.SetString("UserName", userObj.PropPubStrName);
+            HttpContext.Session.SetString("RoleId", Convert.ToString(userObj.PropPubIntRoleId));
+            HttpContext.Session.SetString("LastLoginDT", userObj.PropPubStrLastLoginDateTime);
+            HttpContext.Session.SetString("LastFailedLoginDT", userObj.PropPubStrLastFailedLoginDateTime);
+            //Update Last Login Time.
+            string strLoginDateTime = System.DateTime.Now.ToString("dd-MMM-yyyy hh:mm:ss tt");
+
+            userObj.FunPubBoolUpdateLastLoginDateTime(strLoginDateTime, StrLoginId.Trim());
+
+            IEnumerable<ClsRoleAccess> rData = new ClsRoleAccess().FunPubSelectAllActiveRoles();
+
+            if (userObj.PropPubIntQuestionId == 0)
+            {
+                if (userObj.PropPubStrAnswer == string.Empty || userObj.PropPubStrAnswer == null)
+                {
+                    TempData["Message"] = "You need to change current password.";
+                    logger.Information("Redirect from Login Post() method to User/ChangePasswordNewUser");
+                    return RedirectToAction("ChangePasswordNewUser", "User");
+                }
+            }
+
+            if (strRole == Config.Get("HOId") || strRole=="HO")
+            {
+                logger.Information("Returning from LoginController Login Post() method.");
+                return RedirectToAction("Index", "Home");
+            }
+            else
+            {
+                logger.Information("Returning from LoginController Login Post() method.");
+                return RedirectToAction("IndexSub", "Home");
+            }
+        }
 
 
         #endregion Login
@@ -455,7 +466,7 @@ namespace iDEAL_LODR.Controllers
             {
                 if (HttpContext.Session.GetString("LoginId") == null)
                 {
-                    return RedirectToAction("Login", "Login");
+                    return RedirectToAction("Index", "Login");
                 }
                 ClsChangePasswordModel ObjLocChngPwdCol = new ClsChangePasswordModel();
                 ObjLocChngPwdCol.PropPubEnClsQuestionModel = new ClsQuestionModel().GetQuesttion().Select(dr => new SelectListItem { Value = dr.PropPubIntQuestionId.ToString(), Text = dr.PropPubStrQuestion });
@@ -538,7 +549,7 @@ namespace iDEAL_LODR.Controllers
                     {
                         if (userobj.First().PropPubStrPassword != null)
                         {
-                            fpObj.PropPubStrMessage = CommonClass.EncryptDecrypt.Decrypt(userobj.First().PropPubStrPassword, "<PASSWORD_DECRYPTION_KEY>");
+                            fpObj.PropPubStrMessage = CommonClass.EncryptDecrypt.Decrypt(userobj.First().PropPubStrPassword, "<ENCRYPTION_KEY>");
                         }
                         else
                         {
@@ -658,7 +669,7 @@ namespace iDEAL_LODR.Controllers
 
                 if (HttpContext.Session.GetString("LoginId") == null)
                 {
-                    return RedirectToAction("Login", "Login");
+                    return RedirectToAction("Index", "Login");
                 }
                 if (Convert.ToBoolean((CommonClass.Config.Get("IsSAMLAuthentication"))) || Convert.ToBoolean((CommonClass.Config.Get("IsAuraAuthentication"))))
                 {
@@ -690,7 +701,7 @@ namespace iDEAL_LODR.Controllers
             {
                 if (HttpContext.Session.GetString("LoginId") == null)
                 {
-                    this.RedirectToAction("Login", "Login");
+                    this.RedirectToAction("Index", "Login");
                     return Json(new List<object> { false, "Invalid session, login again" });
                 }
                 if (Convert.ToBoolean((CommonClass.Config.Get("IsSAMLAuthentication"))) || Convert.ToBoolean((CommonClass.Config.Get("IsAuraAuthentication"))))

@@ -1,0 +1,43 @@
+// Stand-in for the SAML sign-in: no identity provider can be had here. The page takes the login
+// id the provider would assert and signs it in through the same steps as the password sign-in
+// after its credential check.
+using System;
+using DNTCaptcha.Core;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Options;
+using WelmeTro.Models;
+
+namespace iDEAL_LODR.Controllers
+{
+    public class SAMLController : LoginController
+    {
+        public SAMLController(IDNTCaptchaValidatorService validatorService, IOptions<DNTCaptchaOptions> options)
+            : base(validatorService, options)
+        {
+        }
+
+        public IActionResult SAML()
+        {
+            return View();
+        }
+
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        public IActionResult SAML(string LoginId)
+        {
+            try
+            {
+                if (new ClsLoginModel().getAccountStatus(LoginId))
+                {
+                    return CompleteSignIn(LoginId);
+                }
+                ModelState.AddModelError("", "Please contact to Admin to Activate your Account");
+                return View();
+            }
+            catch (Exception)
+            {
+                return RedirectToAction("Index", "Error");
+            }
+        }
+    }
+}
