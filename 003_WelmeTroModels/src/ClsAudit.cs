@@ -372,9 +372,7 @@ namespace WelmeTro.Models
 
                 mutexAudit.WaitOne();
                 XDocument objxdoc = new XDocument();
-                // The path is read through ConfigurationManager here, while saving uses
-                // Config.Get. Both keys must resolve to the same folder.
-                string strFileName = System.Configuration.ConfigurationManager.AppSettings["RepositoryPath"]+System.Configuration.ConfigurationManager.AppSettings["XmlDataBasePath"] + "XML_Audit.xml";
+                string strFileName = Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + "XML_Audit.xml";
                 if (File.Exists(strFileName))
                 {
                     objxdoc = XDocument.Load(strFileName);

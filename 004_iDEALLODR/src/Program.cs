@@ -1,5 +1,6 @@
 using DNTCaptcha.Core;
 using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.Extensions.FileProviders;
 using Newtonsoft.Json.Serialization;
 using Serilog;
 
@@ -24,6 +25,11 @@ builder.Services.AddDNTCaptcha();
 var app = builder.Build();
 
 app.UseStaticFiles();
+app.UseStaticFiles(new StaticFileOptions
+{
+    FileProvider = new PhysicalFileProvider(Path.Combine(app.Environment.ContentRootPath, "node_modules")),
+    RequestPath = "/lib"
+});
 app.UseRouting();
 app.UseSession();
 app.UseAuthentication();

@@ -137,7 +137,7 @@ namespace LODR.Tests
             XDocument.Load(UserFile).Root.Elements("Row").Single(r => r.Attribute("LoginId").Value == loginId);
 
         /// <summary>A copy of the administrator under another login id, entity and security question.</summary>
-        private static void AddUser(string loginId, string subsidiaryId, string questionId)
+        internal static void AddUser(string loginId, string subsidiaryId, string questionId)
         {
             XDocument users = XDocument.Load(UserFile);
             XElement user = new XElement(users.Root.Elements("Row").First());
@@ -150,6 +150,6 @@ namespace LODR.Tests
             users.Save(UserFile);
         }
 
-        private static string UserFile => Path.Combine(TestRepository.XmlDataBase, "XML_User.xml");
+        internal static string UserFile => Path.Combine(TestRepository.XmlDataBase, "XML_User.xml");
     }
 }

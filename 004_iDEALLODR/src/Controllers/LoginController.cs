@@ -126,7 +126,7 @@ namespace iDEAL_LODR.Controllers
         [HttpPost]
         public async Task<ActionResult> ResetPassword(ClsResetPasswordModel Obj)
         {
-            string baseUrl = "https://sso.example/userMgmt/passwordRecovery";
+            string baseUrl = CommonClass.Config.Get("SSOPasswordRecoveryURL") ?? "https://sso.example/userMgmt/passwordRecovery";
             var data = new { UserName = Obj.UserName, EmailID = Obj.EmailID, RedirectURL = Obj.RedirectURL };
 
             try
