@@ -4,7 +4,6 @@ extern alias NotificationService;
 
 using System.Diagnostics;
 using System.Linq;
-using System.Net.Sockets;
 using System.Xml.Linq;
 using CommonClass;
 using LODRNotificationFileIO;
@@ -51,7 +50,7 @@ namespace LODR.Tests
         {
             TestRepository.Reset();
             int port = int.Parse(Config.Get("SmtpPortNo"));
-            Assert.False(Listening(port), "Port " + port + " is taken; this test starts and stops its own SMTP server there.");
+            Assert.False(LocalServer.Listening(port), "Port " + port + " is taken; this test starts and stops its own SMTP server there.");
             NotificationIO io = new NotificationIO();
 
             io.RaiseNotification(NotificationType.ReminderEmail, "1", DueDate.ToString("dd-MMM-yyyy hh:mm:ss tt"), "admin@example.test");
@@ -91,33 +90,11 @@ namespace LODR.Tests
             Assert.Equal(action, sent.Elements("Action").Last().Attribute("Name").Value);
         }
 
-        private static bool Listening(int port)
-        {
-            try
-            {
-                using (new TcpClient("127.0.0.1", port))
-                {
-                    return true;
-                }
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
-        }
-
         /// <summary>
         /// Debian's python3-aiosmtpd, run by Debian's python (a python3 earlier on PATH may not see
         /// it); its default handler prints each message it accepts to stdout.
         /// </summary>
-        private static Process StartSmtpServer(int port)
-        {
-            Process smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-u -m aiosmtpd -n -l 127.0.0.1:" + port) { RedirectStandardOutput = true });
-            for (int i = 0; i < 100 && !Listening(port); i++)
-            {
-                Thread.Sleep(100);
-            }
-            return smtp;
-        }
+        private static Process StartSmtpServer(int port) =>
+            LocalServer.Start("/usr/bin/python3", "-u -m aiosmtpd -n -l 127.0.0.1:" + port, port);
     }
 }

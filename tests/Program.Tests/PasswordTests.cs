@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -93,13 +92,9 @@ namespace LODR.Tests
             int port = new Uri(CommonClass.Config.Get("SSOPasswordRecoveryURL")).Port;
             string dll = Directory.GetFiles(Path.Combine(TestRepository.SolutionFolder(), "stubs", "SsoPasswordRecovery", "bin"),
                 "SsoPasswordRecovery.dll", SearchOption.AllDirectories).First();
-            using Process service = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls http://127.0.0.1:{port}") { RedirectStandardOutput = true });
+            using Process service = LocalServer.Start("dotnet", $"\"{dll}\" --urls http://127.0.0.1:{port}", port);
             try
             {
-                for (int i = 0; i < 100 && !Listening(port); i++)
-                {
-                    Thread.Sleep(100);
-                }
                 HttpClient client = Client();
 
                 HttpResponseMessage response = await ResetPassword(client, "admin", "admin@example.test");
@@ -154,21 +149,6 @@ namespace LODR.Tests
             using RSA rsa = RSA.Create();
             rsa.FromXmlString(ClsRSAOperations.GetPublicKey());
             return Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(value), RSAEncryptionPadding.Pkcs1));
-        }
-
-        private static bool Listening(int port)
-        {
-            try
-            {
-                using (new TcpClient("127.0.0.1", port))
-                {
-                    return true;
-                }
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
         }
     }
 }
