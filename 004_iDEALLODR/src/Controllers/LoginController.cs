@@ -157,7 +157,6 @@ namespace iDEAL_LODR.Controllers
         {
             //Get Access Details
             string strLoginId = "";
-            string strRole = "";
             try
             {
                 if (ModelState.IsValid)
