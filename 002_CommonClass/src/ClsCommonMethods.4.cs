@@ -165,7 +165,7 @@ namespace CommonClass
                     loConn.Open();
                     OracleCommand OracleCommand = new OracleCommand();
 
-                    // For flags 1 and 2 the id is bound twice, as ENT and as Id, because the
+                    // Flag 1 is keyed by the entity code (ENT), flag 2 by the row id (Id); the
                     // procedure takes both arguments in that positional order.
                     if (MasterFlag == 1 || MasterFlag == 2)
                     {
@@ -173,9 +173,9 @@ namespace CommonClass
                         OracleCommand.Connection = loConn;
                         OracleCommand.CommandType = CommandType.StoredProcedure;
 
-                        OracleCommand.Parameters.Add("ENT", OracleDbType.Int32).Value = EditData;
+                        OracleCommand.Parameters.Add("ENT", OracleDbType.Varchar2).Value = EditData;
                         OracleCommand.Parameters.Add("Rpt_dat", OracleDbType.Date).Value = Rpt_Date;
-                        OracleCommand.Parameters.Add("Id", OracleDbType.Int32).Value = Convert.ToInt32(EditData);
+                        OracleCommand.Parameters.Add("Id", OracleDbType.Int32).Value = MasterFlag == 2 ? Convert.ToInt32(EditData) : 0;
                         OracleCommand.Parameters.Add("FLAGE", OracleDbType.Int32).Value = MasterFlag;
                         OracleCommand.Parameters.Add("MSTDATA", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
                     }
@@ -319,7 +319,7 @@ namespace CommonClass
                     }
                     else if (MasterFlag == 6)
                     {
-                        OracleCommand.CommandText = "INSERT INTO TB_DROPDOWN_MASTER_ACM_RPTNG_TEMP (DESCRIPTION, ISACTIVE, UPDATED_DATE) VALUES (:CR, :NTCR, :ACTIVE, TO_DATE(:UPDATEDDATE, 'DD-MON-YY'))";                     
+                        OracleCommand.CommandText = "INSERT INTO TBL_SOLLERA_APPRO_SUB_MASTER (PARTY_ENTITY_CODE, COUNTERPARTY_ENTITY_CODE, ISACTIVE, UPDATED_DATE) VALUES (:CR, :NTCR, :ACTIVE, TO_DATE(:UPDATEDDATE, 'DD-MON-YY'))";                     
                         OracleCommand.Parameters.Add("CR", OracleDbType.Varchar2).Value = ClsCommonSanitization.SanitizeAndEncode(MasterModel[1]);
                         OracleCommand.Parameters.Add("NTCR", OracleDbType.Varchar2).Value = ClsCommonSanitization.SanitizeAndEncode(MasterModel[2]);
                         OracleCommand.Parameters.Add("ACTIVE", OracleDbType.Int32).Value = 1;

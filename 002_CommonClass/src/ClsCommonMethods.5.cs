@@ -49,7 +49,7 @@ namespace CommonClass
                             oracleSpCommand.Parameters.Add("ACC", OracleDbType.Varchar2).Value = !string.IsNullOrEmpty(MasterModel[9]) ? MasterModel[9] : (object)DBNull.Value; //Approved
                             oracleSpCommand.Parameters.Add("LIS", OracleDbType.Varchar2).Value = !string.IsNullOrEmpty(MasterModel[10]) ? MasterModel[10] : (object)DBNull.Value; //Listing Status
                             oracleSpCommand.Parameters.Add("SEG", OracleDbType.Varchar2).Value = !string.IsNullOrEmpty(MasterModel[11]) ? MasterModel[11] : (object)DBNull.Value; //Segment
-                            oracleSpCommand.Parameters.Add("PAR", OracleDbType.Varchar2).Value = !string.IsNullOrEmpty(MasterModel[6]) ? MasterModel[6] : (object)DBNull.Value;
+                            oracleSpCommand.Parameters.Add("PAR", OracleDbType.Varchar2).Value = !string.IsNullOrEmpty(MasterModel[12]) ? MasterModel[12] : (object)DBNull.Value;
                             oracleSpCommand.Parameters.Add("SUB_TYPE", OracleDbType.Varchar2).Value = !string.IsNullOrEmpty(MasterModel[13]) ? MasterModel[13] : (object)DBNull.Value;
                             // The selection arrives as a JSON-style array string. Stripping
                             // brackets and quotes turns ["A","B"] into A,B, so the procedure
@@ -132,9 +132,7 @@ namespace CommonClass
                         orclCmd.Parameters.Add("P_CLO", OracleDbType.Double).Value = Convert.ToDouble(MasterModel[5]);
                         orclCmd.Parameters.Add("P_Id", OracleDbType.Int32).Value = Convert.ToInt32(MasterModel[0]); //id
                         orclCmd.Parameters.Add("P_YER", OracleDbType.Int32).Value = Convert.ToInt32(MasterModel[6]);
-                        // A double is bound to an Int32 parameter, so the provider converts the
-                        // value when the command is bound.
-                        orclCmd.Parameters.Add("P_OPN", OracleDbType.Int32).Value = Convert.ToDouble(MasterModel[7]);
+                        orclCmd.Parameters.Add("P_OPN", OracleDbType.Double).Value = Convert.ToDouble(MasterModel[7]);
                         orclCmd.Parameters.Add("P_NAME", OracleDbType.Varchar2).Value = Convert.ToString(MasterModel[8]);
 
                         // A blank or missing date is sent as NULL. Otherwise Convert.ToDateTime
@@ -179,7 +177,7 @@ namespace CommonClass
                     }
                     else if (MasterFlag == 6)
                     {
-                        orclCmd.CommandText = "UPDATE TBL_SOLLERA_APPRO_SUB_MASTER SET DESCRIPTION=:DES WHERE SR_NO=:Id";
+                        orclCmd.CommandText = "UPDATE TBL_SOLLERA_APPRO_SUB_MASTER SET PARTY_ENTITY_CODE=:DES WHERE SR_NO=:Id";
                         orclCmd.Parameters.Add("DES", OracleDbType.Varchar2).Value = ClsCommonSanitization.SanitizeAndEncode(MasterModel[1]);
                         orclCmd.Parameters.Add("Id", OracleDbType.Int32).Value = Convert.ToInt32(MasterModel[0]); //id
                     }

@@ -298,7 +298,7 @@ namespace CommonClass
         }
         /// <summary>
         /// Checks a master or subsidiary record for duplicates. MasterModel is read by fixed index
-        /// and element 0 is never read. MasterFlag 1 needs at least 8 elements and MasterFlag 2
+        /// and element 0 is never read. MasterFlag 1 needs at least 18 elements and MasterFlag 2
         /// needs at least 7, or the array index throws.
         /// </summary>
         public static DataTable FetchexistingSubsidiary(string[]MasterModel, int MasterFlag, int Edit)
@@ -313,15 +313,15 @@ namespace CommonClass
                     con.Open();
                     OracleCommand cmd = new OracleCommand();
                     cmd.Connection = con;
-                    // MasterFlag 1 checks entity code, PAN and name. Edit is sent as p_flag, and
-                    // MasterModel[1] goes to both the entity code and the counterparty code.
+                    // MasterFlag 1 checks entity code, counterparty code, PAN and name. Edit is sent
+                    // as p_flag.
                     if (MasterFlag == 1)
                     {
                         cmd.CommandText = "SP_CHECK_ENTITY_PAN_EXIST";
                         cmd.Connection = con;
                         cmd.CommandType = CommandType.StoredProcedure;
                         cmd.Parameters.Add("p_entity_code", OracleDbType.Varchar2).Value = MasterModel[1];
-                        cmd.Parameters.Add("p_counter_party_entity", OracleDbType.Varchar2).Value = MasterModel[1];
+                        cmd.Parameters.Add("p_counter_party_entity", OracleDbType.Varchar2).Value = MasterModel[17];
                         cmd.Parameters.Add("p_pan_no", OracleDbType.Varchar2).Value = MasterModel[2];
                         cmd.Parameters.Add("p_name", OracleDbType.Varchar2).Value = MasterModel[3];
                         cmd.Parameters.Add("p_flag", OracleDbType.Int32).Value = Edit;

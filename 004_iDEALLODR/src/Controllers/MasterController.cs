@@ -393,8 +393,8 @@ namespace iDEAL_LODR.Controllers
                     }
                     else if (MasterFlag == 6)
                     {
-                        var List = ClsCommonMethods.DataTableToList(typeof(IdealModel.ACMException), dt);
-                        var lstACMException = List.Cast<IdealModel.ACMException>().ToList();
+                        var List = ClsCommonMethods.DataTableToList(typeof(IdealModel.ACMExceptionMaster), dt);
+                        var lstACMException = List.Cast<IdealModel.ACMExceptionMaster>().ToList();
                         return Json(new { success = true, message = "", data = lstACMException.FirstOrDefault() });
                     }
                     else if (MasterFlag == 7)
@@ -1951,11 +1951,11 @@ namespace iDEAL_LODR.Controllers
                             RecordValue = lstACMExceptionMaster.Max(x => x.SR_NO);
                         }
                         RecordValue += 1;
-                        json[0] = Convert.ToString(RecordValue);
+                        jsonArray[0] = Convert.ToString(RecordValue);
                     }
                     else
                     {
-                        json[0] = Convert.ToString(1);
+                        jsonArray[0] = Convert.ToString(1);
                     }
 
 
