@@ -87,9 +87,9 @@ namespace LODR.Tests
                     "VALUES (:code, :name, :parent, :access, :listed)",
                 ("code", code), ("name", name), ("parent", parent), ("access", listed), ("listed", listed));
 
-        private static void Execute(string sql, params (string Name, object Value)[] parameters) => Run(sql, false, parameters);
+        internal static void Execute(string sql, params (string Name, object Value)[] parameters) => Run(sql, false, parameters);
 
-        private static object Scalar(string sql, params (string Name, object Value)[] parameters) => Run(sql, true, parameters);
+        internal static object Scalar(string sql, params (string Name, object Value)[] parameters) => Run(sql, true, parameters);
 
         private static object Run(string sql, bool scalar, (string Name, object Value)[] parameters)
         {
