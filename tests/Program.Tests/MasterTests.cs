@@ -198,6 +198,82 @@ namespace LODR.Tests
             Assert.Equal("Joint control", sheet.Cells[row, 3].Text);
         }
 
+        [Fact]
+        public async Task DetailsPageAddsASubsidiaryThatThenLoads()
+        {
+            HttpClient client = await SignedIn();
+            Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE, NAME_OF_THE_ENTITY, PARENT_RELATION) VALUES (:c, 'Sub A', 'HO001')", ("c", prefix + "A"));
+            Assert.Contains($"<option value=\"{prefix}A\">Sub A</option>", await client.GetStringAsync("/Subsidiary/Home"));
+
+            JObject added = await Post(client, "/Subsidiary/AddUpdateSubsidiary", ("SubsidiaryModel", Details("B", "Sub B")));
+
+            Assert.Equal("Subsidiary details added sucessfully", (string)added["error"]);
+            Assert.Contains(prefix + "B", added["data"].Select(o => (string)o["Value"]));
+            JObject loaded = await Post(client, "/Subsidiary/LoadSubsidiaryDetails", ("entityCode", prefix + "B"));
+            Assert.Equal(new[] { "Sub B", prefix + "A", "Indian" }, new[] { "EntityName", "ParentEntityCode", "EntityType" }.Select(f => (string)loaded["SubMaster"][f]));
+        }
+
+        [Fact]
+        public async Task SavingAKnownSubsidiaryChangesItsLatestRowOnly()
+        {
+            HttpClient client = await SignedIn();
+            Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE, NAME_OF_THE_ENTITY, REPORTING_DATE) VALUES (:c, 'Old', :d1), (:c2, 'Old', :d2)",
+                ("c", prefix + "A"), ("d1", new DateTime(2025, 3, 31)), ("c2", prefix + "A"), ("d2", new DateTime(2026, 3, 31)));
+
+            JObject reply = await Post(client, "/Subsidiary/AddUpdateSubsidiary", ("SubsidiaryModel", Details("A", "New")));
+
+            Assert.Equal("Subsidiary details updated sucessfully", (string)reply["error"]);
+            Assert.Equal("Old,New", Scalar("SELECT string_agg(NAME_OF_THE_ENTITY, ',' ORDER BY REPORTING_DATE) FROM TBL_SUBSIDARY_MASTER WHERE ENTITY_CODE = :c", ("c", prefix + "A")));
+            Assert.Equal("admin", Scalar("SELECT UPDATED_BY FROM TBL_SUBSIDARY_MASTER WHERE NAME_OF_THE_ENTITY = 'New' AND ENTITY_CODE = :c", ("c", prefix + "A")));
+        }
+
+        [Fact]
+        public async Task SubsidiaryWithoutAnEntityCodeIsRefused()
+        {
+            HttpClient client = await SignedIn();
+
+            JObject reply = await Post(client, "/Subsidiary/AddUpdateSubsidiary", ("SubsidiaryModel", Details("", "Nameless").Replace(prefix, "")));
+
+            Assert.False((bool)reply["status"]);
+            Assert.Equal("Something went wrong, Please try again later!", (string)reply["error"]);
+            Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM TBL_SUBSIDARY_MASTER WHERE NAME_OF_THE_ENTITY = 'Nameless'"));
+        }
+
+        [Fact]
+        public async Task CheckTellsWhetherASubsidiaryHasDetails()
+        {
+            HttpClient client = await SignedIn();
+            Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE) VALUES (:c)", ("c", prefix + "A"));
+
+            Assert.True((bool)(await Post(client, "/Subsidiary/CheckSubsidiaryDetails", ("entityCode", prefix + "A")))["status"]);
+            JObject missing = await Post(client, "/Subsidiary/CheckSubsidiaryDetails", ("entityCode", prefix + "B"));
+            Assert.Equal("No details are available!", (string)missing["error"]);
+        }
+
+        [Fact]
+        public async Task ExportGivesOneSubsidiarysRowsOrAll()
+        {
+            HttpClient client = await SignedIn();
+            Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE) VALUES (:a), (:b)", ("a", prefix + "A"), ("b", prefix + "B"));
+
+            Assert.Equal(new[] { prefix + "A" }, await ExportedCodes(client, prefix + "A"));
+            Assert.Equal(new[] { prefix + "A", prefix + "B" }, (await ExportedCodes(client, "All")).Where(c => c.StartsWith(prefix)));
+        }
+
+        private async Task<string[]> ExportedCodes(HttpClient client, string entityCode)
+        {
+            using var package = new ExcelPackage(new MemoryStream(await client.GetByteArrayAsync("/Subsidiary/ExportToExcelSubsidiaryData?entityCode=" + entityCode)));
+            ExcelWorksheet sheet = package.Workbook.Worksheets[0];
+            Assert.Equal("ENTITY_CODE", sheet.Cells[1, 2].Text);
+            return Enumerable.Range(2, sheet.Dimension.End.Row - 1).Select(r => sheet.Cells[r, 2].Text).ToArray();
+        }
+
+        /// <summary>The array the details page posts: user, code, name, PAN, parent, relationship, type, currency, year end, country, segment, listed.</summary>
+        private string Details(string code, string name) => JsonConvert.SerializeObject(new[]
+        {
+            "admin", prefix + code, name, "ABCDE1234F", prefix + "A", "Subsidiary", "Indian", "INR", "FY", "India", "Retail", "No"
+        });
+
         private async Task<HttpClient> SignedIn()
         {
             HttpClient client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
