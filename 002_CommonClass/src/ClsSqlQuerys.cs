@@ -214,7 +214,7 @@ namespace CommonClass
 
                 // The stored connection string is encrypted and is decrypted with the configured
                 // key before use.
-                string strconn = EncryptDecrypt.Decrypt(xmlProvider.Element("ConnectionString").Value, "YOUR_CONNECTION_STRING_KEY");
+                string strconn = EncryptDecrypt.Decrypt(xmlProvider.Element("ConnectionString").Value, "<CONNECTION_STRING_KEY>");
                 string strProviderType = xmlProvider.Attribute("ProviderType").Value;
                 string strIsActive = xmlProvider.Attribute("IsActive").Value;
 

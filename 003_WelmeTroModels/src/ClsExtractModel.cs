@@ -192,7 +192,7 @@ namespace WelmeTro.Models
             // setting makes Convert.ToBoolean throw.
             if (Convert.ToBoolean(Config.Get("IsAutoUpdateBaseFileName")) && providerType.ToUpper() == "EXCEL")
             {
-                string decryptedString = EncryptDecrypt.Decrypt(xDoclist.Element("ConnectionString").Value, "<connection-string-key>");
+                string decryptedString = EncryptDecrypt.Decrypt(xDoclist.Element("ConnectionString").Value, "<CONNECTION_STRING_KEY>");
                 string[] arrconstr = decryptedString.Split(';');
 
                 // Each semicolon-separated part of the decrypted connection string is checked, so
@@ -304,7 +304,7 @@ namespace WelmeTro.Models
 
             if (Convert.ToBoolean(Config.Get("IsAutoUpdateBaseFileName")) && providerType.ToUpper() == "EXCEL")
             {
-                string decryptedString = EncryptDecrypt.Decrypt(xDoclist.Element("ConnectionString").Value, "<connection-string-key>");
+                string decryptedString = EncryptDecrypt.Decrypt(xDoclist.Element("ConnectionString").Value, "<CONNECTION_STRING_KEY>");
                 string[] arrconstr = decryptedString.Split(';');
 
                 foreach (string item in arrconstr)
