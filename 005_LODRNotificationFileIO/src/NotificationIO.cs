@@ -167,6 +167,8 @@ namespace LODRNotificationFileIO
                                                 new XAttribute("RecipientsInCC", notificationData.RecipientsInCC),
                                                 new XAttribute("AttachmentsLocation", notificationData.AttachmentsLocation),
                                                 new XAttribute("TryCount", 0),
+                                                new XAttribute("TargetedEvent", notificationData.eventTriggered),
+                                                new XAttribute("From", notificationData.From),
                                                 new XElement("Action",
                                                             new XAttribute("Name", "Created"),
                                                             new XAttribute("TimeStamp", DateTime.Now.ToString()),
