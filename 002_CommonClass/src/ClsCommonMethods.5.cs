@@ -232,7 +232,7 @@ namespace CommonClass
                     orclCmd.Parameters.Add("p_cost", OracleDbType.Varchar2).Value = RecordModel[16];
                     orclCmd.Parameters.Add("p_tenure", OracleDbType.Varchar2).Value = RecordModel[17];
                     orclCmd.Parameters.Add("p_details_of_loans", OracleDbType.Varchar2).Value = ClsCommonSanitization.SanitizeAndEncode(RecordModel[19]);
-                    orclCmd.Parameters.Add("p_nature", OracleDbType.Varchar2).Value = RecordModel[12];
+                    orclCmd.Parameters.Add("p_nature", OracleDbType.Varchar2).Value = RecordModel[19];
                     orclCmd.Parameters.Add("p_interest_rate", OracleDbType.Varchar2).Value = RecordModel[20];
                     orclCmd.Parameters.Add("p_tenure_loans", OracleDbType.Varchar2).Value = RecordModel[18];
                     orclCmd.Parameters.Add("p_secured_or_unsecured", OracleDbType.Varchar2).Value = ClsCommonSanitization.SanitizeAndEncode(RecordModel[21]);
@@ -242,7 +242,7 @@ namespace CommonClass
                     orclCmd.Parameters.Add("p_basic_of_alp", OracleDbType.Varchar2).Value = RecordModel[27];
                     orclCmd.Parameters.Add("p_reimbursement", OracleDbType.Varchar2).Value = RecordModel[26];
                     orclCmd.Parameters.Add("p_assets_or_liabilities_or_asset_or_income", OracleDbType.Varchar2).Value = ClsCommonSanitization.SanitizeAndEncode(RecordModel[28]);
-                    orclCmd.Parameters.Add("p_sollera_acm_approval", OracleDbType.Varchar2).Value = RecordModel[26];
+                    orclCmd.Parameters.Add("p_sollera_acm_approval", OracleDbType.Varchar2).Value = RecordModel[25];
                     // A string is bound to a Decimal parameter, so a non-numeric value fails when
                     // the procedure is executed.
                     orclCmd.Parameters.Add("p_value_of_related_party_transaction", OracleDbType.Decimal).Value = RecordModel[9];

@@ -701,7 +701,7 @@ namespace iDEAL_LODR.Controllers
                         {
                             DateTime Rpt = DateTime.Now;
                             var USER_ID = HttpContext.Session.GetString("LoginId");
-                            relatedPartyList.ForEach(x => x.REPORTING_DATE = Rpt);
+                            relatedPartyList.ForEach(x => x.REPORTING_DATE = StartDate);
                             relatedPartyList.ForEach(x => x.UPLOAD_DATE = Rpt.ToString("dd-MMM-yy HH:mm"));
                             relatedPartyList.ForEach(x => x.USER_ID = USER_ID);
                             var dtRD = (relatedPartyList.Select(x => x.REPORTING_DATE)).FirstOrDefault().ToString("dd-MMM-yyyy");
@@ -1433,7 +1433,7 @@ namespace iDEAL_LODR.Controllers
                         party.REPORTING_DATE = REPORTING_DATE;
                         party.UPLOAD_DATE = Convert.ToString(row["UPLOAD_DATE"]);
                         party.RECORD_STATUS = Convert.ToInt32(row["RECORD_STATUS"]);
-                        party.RIL_ACM_APPROVAL = Convert.ToInt32(row["SOLLERA_ACM_APPROVAL"]);
+                        party.RIL_ACM_APPROVAL = Convert.ToDouble(row["SOLLERA_ACM_APPROVAL"]);
                         party.VALUE_OF_RELATED_PARTY_TRANSACTION = Convert.ToDouble(row["VALUE_OF_RELATED_PARTY_TRANSACTION"]);
                         party.VALUE_OF_TRANSACTION = Convert.ToDouble(row["VALUE_OF_TRANSACTION"]);
                         party.REASON_FOR_REJECTION = Convert.ToString(row["REASON_FOR_REJECTION"]);
@@ -1529,7 +1529,7 @@ namespace iDEAL_LODR.Controllers
                         var UPLOADED_Date = DateTime.ParseExact(Convert.ToString(row["UPLOAD_DATE"]), "dd/MM/yyyy", CultureInfo.InvariantCulture);
                         party.UPLOAD_DATE = UPLOADED_Date.ToString();
                         party.RECORD_STATUS = Convert.ToInt32(row["RECORD_STATUS"]);
-                        party.RIL_ACM_APPROVAL = Convert.ToInt32(row["SOLLERA_ACM_APPROVAL"]);
+                        party.RIL_ACM_APPROVAL = Convert.ToDouble(row["SOLLERA_ACM_APPROVAL"]);
                         party.VALUE_OF_RELATED_PARTY_TRANSACTION = Convert.ToDouble(row["VALUE_OF_RELATED_PARTY_TRANSACTION"]);
                         party.VALUE_OF_TRANSACTION = Convert.ToDouble(row["VALUE_OF_TRANSACTION"]);
                         party.REASON_FOR_REJECTION = Convert.ToString(row["REASON_FOR_REJECTION"]);
