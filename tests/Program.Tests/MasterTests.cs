@@ -85,7 +85,7 @@ namespace LODR.Tests
             Assert.Equal("Invalid content found in excel file", (string)reply["message"]);
             Assert.True((bool)reply["isValidationError"]);
             Assert.Empty(await List(client, 1, Date, "EntityCode"));
-            Assert.Equal(new[] { "3", "3", "", "Invalid PAN. only alphanumeric and '-' is allowed" }, await ErrorRow(client, "Errors", 2));
+            Assert.Equal(new[] { "3", "3", "", "Invalid PAN. only alphanumeric and '-' is allowed" }, await ErrorRow(client, "/Master/DownloadExcelError", "Errors"));
             Assert.Empty(await client.GetByteArrayAsync("/Master/DownloadExcelError"));
         }
 
@@ -99,7 +99,7 @@ namespace LODR.Tests
             Assert.Equal("Error while importing subsidiary master data!", (string)reply["message"]);
             Assert.True((bool)reply["isValidationError"]);
             Assert.Empty(await List(client, 1, Date, "EntityCode"));
-            Assert.Equal(new[] { prefix + "A", "HO001", "Entity and counterparty appear more than once" }, await ErrorRow(client, "Sheet1", 2));
+            Assert.Equal(new[] { prefix + "A", "HO001", "Entity and counterparty appear more than once" }, await ErrorRow(client, "/Master/DownloadExcelError", "Sheet1"));
         }
 
         [Fact]
@@ -293,18 +293,9 @@ namespace LODR.Tests
         /// <summary>The master's sample file, downloaded from the page, with these rows from row 2, uploaded for Date.</summary>
         private static async Task<JObject> Upload(HttpClient client, int flag, params object[][] rows)
         {
-            using var package = new ExcelPackage(new MemoryStream(await client.GetByteArrayAsync("/Master/DownloadSampleMasterFile?MasterValue=" + flag)));
-            ExcelWorksheet sheet = package.Workbook.Worksheets[0];
-            for (int r = 0; r < rows.Length; r++)
-            {
-                for (int c = 0; c < rows[r].Length; c++)
-                {
-                    sheet.Cells[r + 2, c + 1].Value = rows[r][c];
-                }
-            }
             var form = new MultipartFormDataContent
             {
-                { new ByteArrayContent(package.GetAsByteArray()), "postedFiles", "master.xlsx" },
+                { new ByteArrayContent(Filled(await client.GetByteArrayAsync("/Master/DownloadSampleMasterFile?MasterValue=" + flag), 2, rows)), "postedFiles", "master.xlsx" },
                 { new StringContent(flag.ToString()), "MasterFlag" },
                 { new StringContent(Date), "RtpDate" }
             };
@@ -321,18 +312,34 @@ namespace LODR.Tests
         private static Task<JObject> Save(HttpClient client, int flag, string[] model) =>
             Post(client, "/Master/AddUpdateMasterData", ("Model", JsonConvert.SerializeObject(model)), ("MasterFlag", flag.ToString()), ("Rpt_Date", Date));
 
-        private static async Task<JObject> Post(HttpClient client, string url, params (string Name, string Value)[] fields)
+        internal static async Task<JObject> Post(HttpClient client, string url, params (string Name, string Value)[] fields)
         {
             var content = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Name, f.Value)));
             return JObject.Parse(await (await client.PostAsync(url, content)).Content.ReadAsStringAsync());
         }
 
-        private static async Task<string[]> ErrorRow(HttpClient client, string sheetName, int row)
+        /// <summary>Row 2 of the error file the page links to, after checking its sheet's name.</summary>
+        internal static async Task<string[]> ErrorRow(HttpClient client, string url, string sheetName)
         {
-            using var package = new ExcelPackage(new MemoryStream(await client.GetByteArrayAsync("/Master/DownloadExcelError")));
+            using var package = new ExcelPackage(new MemoryStream(await client.GetByteArrayAsync(url)));
             ExcelWorksheet sheet = package.Workbook.Worksheets[0];
             Assert.Equal(sheetName, sheet.Name);
-            return Enumerable.Range(1, sheet.Dimension.End.Column).Select(c => sheet.Cells[row, c].Text).ToArray();
+            return Enumerable.Range(1, sheet.Dimension.End.Column).Select(c => sheet.Cells[2, c].Text).ToArray();
+        }
+
+        /// <summary>A sample workbook with these rows written from firstRow on its first sheet.</summary>
+        internal static byte[] Filled(byte[] workbook, int firstRow, object[][] rows)
+        {
+            using var package = new ExcelPackage(new MemoryStream(workbook));
+            ExcelWorksheet sheet = package.Workbook.Worksheets[0];
+            for (int r = 0; r < rows.Length; r++)
+            {
+                for (int c = 0; c < rows[r].Length; c++)
+                {
+                    sheet.Cells[firstRow + r, c + 1].Value = rows[r][c];
+                }
+            }
+            return package.GetAsByteArray();
         }
     }
 }
