@@ -204,7 +204,7 @@ namespace iDEAL_LODR.Controllers
                     // ACMReports_05-01-2024-14-30-07.xlsx. Two exports within the same second get
                     // the same name.
                     FileName = RptType != 1 ? $"ACMFinalReports_{DateTime.Now.ToString("dd-MM-yyyy-HH-mm-ss")}.xlsx" : $"ACMReports_{DateTime.Now.ToString("dd-MM-yyyy-HH-mm-ss")}.xlsx";
-                    string template = Path.Combine(RepositoryPath, excelfilePath);
+                    string template = excelfilePath;
                     var excelFile = new FileInfo(template);
                     // EPPlus refuses to open packages until a license context is set. It is a
                     // static setting, so this line applies to the whole process.
