@@ -604,7 +604,6 @@ namespace iDEAL_LODR.Controllers
                         if (code != null && code.Length > 0)
                         {
                             //To get current selected subsidiary status
-                            subsidiaryRecords = new List<SubsidiaryStatus>();
                             dblist = CommonClass.ClsCommonMethods.GetSubsidiaryStatusBySubsidiary("SP_SUBSIDARYWISE_STATUS", code, UserId, reportingDate, Type);
                             if(dblist != null && dblist.Rows.Count > 0)
                         {
