@@ -502,7 +502,7 @@ namespace CommonClass
                             cmd.Parameters.Add("V_STATUS", OracleDbType.Int32, ParameterDirection.Output);
                             cmd.Parameters.Add("COL_SHEET", OracleDbType.RefCursor, ParameterDirection.Output);
                             cmd.ExecuteNonQuery();
-                            result_status = cmd.Parameters["V_STATUS"].Value != DBNull.Value ? 0 : Convert.ToInt32(cmd.Parameters["V_STATUS"].Value);
+                            result_status = cmd.Parameters["V_STATUS"].Value == DBNull.Value ? 0 : Convert.ToInt32(cmd.Parameters["V_STATUS"].Value);
                         }
 
                         // Fetch the result set

@@ -196,7 +196,8 @@ namespace LODR.Tests
         private static async Task<string> Text(HttpClient client, string url, params (string Name, string Value)[] fields) =>
             await (await client.PostAsync(url, new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Name, f.Value))))).Content.ReadAsStringAsync();
 
-        private static async Task<ExcelWorksheet> Sheet(HttpClient client, string url) =>
+        /// <summary>The first sheet of the workbook the page downloads.</summary>
+        internal static async Task<ExcelWorksheet> Sheet(HttpClient client, string url) =>
             new ExcelPackage(new MemoryStream(await client.GetByteArrayAsync(url))).Workbook.Worksheets[0];
     }
 }

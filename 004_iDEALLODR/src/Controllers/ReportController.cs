@@ -928,7 +928,7 @@ namespace iDEAL_LODR.Controllers
             if (dt_.Rows.Count > 0)
             {
                 string pathMain = Config.Get("RepositoryPath") + Config.Get("TemplatePath");
-                string path = Path.Combine(pathMain, "MismatchReport_" + DateTime.Now.ToString("dd-MM-yyyy-HH-mm-ss") + ".xlsx");
+                string path = Path.Combine(pathMain, "MismatchReport.xlsx");
 
                 if (!dt.Columns.Contains(columnName))
                 {
