@@ -555,6 +555,7 @@ namespace CommonClass
                     cmd.Parameters.Add("P_E_DATE", OracleDbType.Date).Value = Edate;
                     cmd.Parameters.Add("P_USER_ID", OracleDbType.Varchar2).Value = userid;
                     cmd.Parameters.Add("P_ENTITY_CODE", OracleDbType.Varchar2).Value = entityCode;
+                    cmd.Parameters.Add("HO_ENTITY", OracleDbType.Int32).Value = 3; // the procedure's role flag: a user's own rows
                     cmd.Parameters.Add("P_RESULT", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
 
                     cmd.ExecuteNonQuery();
@@ -589,6 +590,7 @@ namespace CommonClass
                     cmd.Parameters.Add("P_E_DATE", OracleDbType.Date).Value = Edate;
                     cmd.Parameters.Add("P_USER_ID", OracleDbType.Varchar2).Value = Userid;
                     cmd.Parameters.Add("P_ENTITY_CODE", OracleDbType.Varchar2).Value = entityCode;
+                    cmd.Parameters.Add("HO_ENTITY", OracleDbType.Int32).Value = 3; // the procedure's role flag: a user's own rows
                     cmd.Parameters.Add("P_RESULT", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
 
                     cmd.ExecuteNonQuery();

@@ -976,7 +976,7 @@ namespace WelmeTro.Controllers
                                     {
                                         DateTime Rpt = DateTime.Now;
                                         string USER_ID = HttpContext.Session.GetString("LoginId");
-                                        lstData.ForEach(x => x.REPORTING_DATE = Rpt);
+                                        lstData.ForEach(x => x.REPORTING_DATE = SDate);
                                         lstData.ForEach(x => x.UPLOAD_DATE = Rpt.ToString("dd-MMM-yy HH:mm"));
                                         lstData.ForEach(x => x.USER_ID = USER_ID);
 
@@ -1274,7 +1274,7 @@ namespace WelmeTro.Controllers
                         objModelMaster.REPORTING_DATE = reportingDate;
                         objModelMaster.UPLOAD_DATE = Convert.ToString(rw["UPLOAD_DATE"]);
                         objModelMaster.RECORD_STATUS = Convert.ToInt32(rw["RECORD_STATUS"]);
-                        objModelMaster.RIL_ACM_APPROVAL = Convert.ToInt32(rw["RIL_ACM_APPROVAL"]);
+                        objModelMaster.RIL_ACM_APPROVAL = Convert.ToDouble(rw["RIL_ACM_APPROVAL"]);
                         objModelMaster.VALUE_OF_RELATED_PARTY_TRANSACTION = Convert.ToDouble(rw["VALUE_OF_RELATED_PARTY_TRANSACTION"]);
                         objModelMaster.VALUE_OF_TRANSACTION = Convert.ToDouble(rw["VALUE_OF_TRANSACTION"]);
                         objModelMaster.REASON_FOR_REJECTION = Convert.ToString(rw["REASON_FOR_REJECTION"]);
@@ -1364,7 +1364,7 @@ namespace WelmeTro.Controllers
                             DateTime uploadDate = DateTime.ParseExact(Convert.ToString(rw["UPLOAD_DATE"]), "dd/MM/yyyy", CultureInfo.InvariantCulture);
                             objModelMaster.UPLOAD_DATE = uploadDate.ToString();
                             objModelMaster.RECORD_STATUS = Convert.ToInt32(rw["RECORD_STATUS"]);
-                            objModelMaster.RIL_ACM_APPROVAL = Convert.ToInt32(rw["RIL_ACM_APPROVAL"]);
+                            objModelMaster.RIL_ACM_APPROVAL = Convert.ToDouble(rw["RIL_ACM_APPROVAL"]);
                             objModelMaster.VALUE_OF_RELATED_PARTY_TRANSACTION = Convert.ToDouble(rw["VALUE_OF_RELATED_PARTY_TRANSACTION"]);
                             objModelMaster.VALUE_OF_TRANSACTION = Convert.ToDouble(rw["VALUE_OF_TRANSACTION"]);
                             objModelMaster.REASON_FOR_REJECTION = Convert.ToString(rw["REASON_FOR_REJECTION"]);
