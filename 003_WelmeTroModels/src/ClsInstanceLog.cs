@@ -1132,14 +1132,14 @@ namespace WelmeTro.Models
                 // directories.
                 if (!Directory.Exists(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("InstancePath") + FormId.ToString()))
                 {
-                    Directory.CreateDirectory(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("InstancePath") + FormId.ToString() + "\\");
+                    Directory.CreateDirectory(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("InstancePath") + FormId.ToString() + "/");
                 }
 
                 try
                 {
-                    mutexErrorFile = CommonClass.ParallalOperations.AcquireMutex(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("InstancePath") + FormId.ToString() + "\\" + ErrorFile);
+                    mutexErrorFile = CommonClass.ParallalOperations.AcquireMutex(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("InstancePath") + FormId.ToString() + "/" + ErrorFile);
 
-                    ErrorDoc.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("InstancePath") + FormId.ToString() + "\\" + ErrorFile);
+                    ErrorDoc.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("InstancePath") + FormId.ToString() + "/" + ErrorFile);
 
 
                     XDocument XDoc = null;

@@ -632,7 +632,7 @@ namespace WelmeTro.Models
                 // No separator is inserted between the repository path and the Id here, so this
                 // path only matches the other methods if the configured XmlDataBasePath already
                 // ends in one.
-                XDocument PreLnkBases = XDocument.Load(PriConstStrDataRepoPath + ParamIntId.ToString() + @"\PreLnkBases.xml");
+                XDocument PreLnkBases = XDocument.Load(PriConstStrDataRepoPath + ParamIntId.ToString() + "/PreLnkBases.xml");
                 // This query is deferred. Each enumeration of PropPubLstPreLnkBase rebuilds the
                 // objects and calls FunPubSelectByPreLnkBaseRoleURI again for every section, so
                 // callers needing stable instances should materialise it once.

@@ -39,9 +39,9 @@ namespace WelmeTro.Models
                 string ReturnForTblRendering = CommonClass.Config.Get("ReturnForTblRendering");
                 string tableNode = string.Empty;
                 string confPath = string.Empty;
-                // Configured repository path plus "conf\"; the taxonomy search below walks this
+                // Configured repository path plus "conf/"; the taxonomy search below walks this
                 // whole tree.
-                confPath = CommonClass.Config.Get("RepositoryPath") + "conf\\";
+                confPath = CommonClass.Config.Get("RepositoryPath") + "conf/";
                 string taxonomyFilePath = string.Empty;
                 Mutex mut = null;
 
@@ -111,7 +111,7 @@ namespace WelmeTro.Models
                 // The static token, base URL and pretty-HTML flag are shared by every caller of
                 // this class.
                 ClsVIResponce ret1 = ClsBushChatClient.ValidateInstace(token, validationInputS3Path, fileName,  ObjReturn.PropPubIntId.ToString(), baseUrl, helper.ValidatonParam, generatePrettyHtmls);
-                ret.IsHasError = false;
+                ret.IsHasError = !ret1.IsSuccess;
                 if (ret1.IsSuccess)
                 {
                     // The service's output is expected beside the input as "..._BushChatOut.zip";

@@ -1,10 +1,12 @@
 // Stand-in for the client of BushChat, the outside XBRL validation service (not to be had here).
 // Instead of sending the zipped instance to the service, it checks it locally: the instance must
-// be well-formed XML, and every fact's contextRef and unitRef must name a context and a unit of
-// the instance. Like the service, it leaves "<name>_BushChatOut.zip" beside the input
-// "<name>_Instance.zip", holding XBRL.csv (one line per error), XBRL_SCHEMA.csv, FORMULA.csv and
-// FORMULAout.csv (empty) and, when pretty HTMLs are asked for, PRETTY/XBRL.html.
+// be well-formed XML, every fact's contextRef and unitRef must name a context and a unit of the
+// instance, and a fact with a unit must hold a number. Like the service, it leaves
+// "<name>_BushChatOut.zip" beside the input "<name>_Instance.zip", holding XBRL.csv (one line per
+// error), XBRL_SCHEMA.csv, FORMULA.csv and FORMULAout.csv (empty) and, when pretty HTMLs are asked
+// for, PRETTY/XBRL.html.
 
+using System.Globalization;
 using System.IO.Compression;
 using System.Net;
 using System.Xml;
@@ -57,6 +59,10 @@ namespace BushChatApiClient
                             if (fact.Attribute("unitRef") != null && !units.Contains(fact.Attribute("unitRef").Value))
                             {
                                 errors.Add("Fact " + fact.Name.LocalName + ": unitRef '" + fact.Attribute("unitRef").Value + "' names no unit of the instance");
+                            }
+                            if (fact.Attribute("unitRef") != null && !decimal.TryParse(fact.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
+                            {
+                                errors.Add("Fact " + fact.Name.LocalName + ": '" + fact.Value + "' is not a number, as a fact with a unit must be");
                             }
                         }
                     }

@@ -130,8 +130,8 @@ namespace WelmeTro
 
 		/// <summary>
 		/// Builds the HTML report for one instance file and returns the rendered file's name, or
-		/// the spreadsheet name when spreadsheet output is enabled. Any exception inside is caught:
-		/// the stored output path is cleared, and the name computed so far is still returned.
+		/// the spreadsheet name when spreadsheet output is enabled. On an exception inside, the
+		/// stored output path is cleared and the exception goes on to the caller.
 		/// </summary>
 		public string HtmlRendering(int intReturnId, string strInstancePath)
 		{
@@ -326,6 +326,7 @@ namespace WelmeTro
 			catch(Exception)
 			{
 				renderedFileWithPath = string.Empty;
+				throw;
 			}
 
 			return strRenderedInstanceName;

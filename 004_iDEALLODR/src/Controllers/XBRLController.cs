@@ -240,13 +240,12 @@ namespace iDEAL_LODR.Controllers
                     else
                     {
                         //update staging xml in file system
-                        LocFilePath = CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath").ToString() + Path.DirectorySeparatorChar + ObjReturns.PropPubIntId + "\\Staging.xml";
+                        LocFilePath = CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath").ToString() + Path.DirectorySeparatorChar + ObjReturns.PropPubIntId + "/Staging.xml";
                         try
                         {
                             mtx = ParallalOperations.AcquireMutex(LocFilePath);
                             if (System.IO.File.Exists(LocFilePath))
                             {
-                                mtx = ParallalOperations.AcquireMutex(LocFilePath);
                                 System.IO.File.Delete(LocFilePath);
                             }
                         }
@@ -256,7 +255,7 @@ namespace iDEAL_LODR.Controllers
                         }
                         finally
                         {
-                            stagingDoc.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath").ToString() + Path.DirectorySeparatorChar + ObjReturns.PropPubIntId + "\\Staging.xml");
+                            stagingDoc.Save(CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("XmlDataBasePath").ToString() + Path.DirectorySeparatorChar + ObjReturns.PropPubIntId + "/Staging.xml");
                             ParallalOperations.ReleaseMutex(mtx);
                         }
                         new ClsInstanceLog().FunPubUpdateStatus(1, ObjInstanceLog.FormId, ObjInstanceLog.DTC, null);
@@ -626,7 +625,7 @@ namespace iDEAL_LODR.Controllers
 
                 string filePath;
 
-                filePath = @folderPath + Escapestring + "\\" + id;
+                filePath = @folderPath + Escapestring + "/" + id;
                 if (!IsWithinFolder(folderPath, filePath))
                 {
                     logger.Error("Get(): requested file is outside the instance folder, filename = {name}", filePath);
@@ -689,7 +688,7 @@ namespace iDEAL_LODR.Controllers
                 if (System.IO.File.Exists(filePath))
                 {
                     //Send the File to Download.
-                    return File(memory, contentType, filePath.Remove(0, filePath.LastIndexOf("\\") + 1));
+                    return File(memory, contentType, Path.GetFileName(filePath));
                 }
                 else
                 {
@@ -725,11 +724,11 @@ namespace iDEAL_LODR.Controllers
                 String fileExtension = Path.GetExtension(ExcelName);
 
 
-                renderedOPHTMLPath = (folderPath + Id + "\\" + ExcelName);
+                renderedOPHTMLPath = (folderPath + Id + "/" + ExcelName);
 
                 contentType = "application/html";
 
-                fullInstancePath = (folderPath + Id + "\\" + ExcelName);
+                fullInstancePath = (folderPath + Id + "/" + ExcelName);
 
                 if (!IsWithinFolder(folderPath, fullInstancePath))
                 {
@@ -746,7 +745,7 @@ namespace iDEAL_LODR.Controllers
 
                 if (System.IO.File.Exists(renderedOPHTMLPath))
                 {
-                    return File(memory, contentType, renderedOPHTMLPath.Remove(0, renderedOPHTMLPath.LastIndexOf("\\") + 1));
+                    return File(memory, contentType, Path.GetFileName(renderedOPHTMLPath));
                 }
                 else
                 {

@@ -41,7 +41,7 @@ namespace iDEAL_LODR.Controllers
                 ClsInstanceLog clsInstanceLog = new ClsInstanceLog();
                 // The request is rejected only when both dates fail validation. If only one fails,
                 // the query still runs.
-                if (!ValidateDate(Convert.ToString(FromDate)) && !ValidateDate(Convert.ToString(ToDate)))
+                if (!ValidateDate(FromDate.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture)) && !ValidateDate(ToDate.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture)))
                 {
                     return Json(new { Success = false, Response = "Date format is correct." });
                 }
@@ -106,10 +106,10 @@ namespace iDEAL_LODR.Controllers
             {
                
                 ext = Path.GetExtension(filename);
-                // This reads from the "Render" folder setting rather than "InstancePath". The
+                // This reads from the RenderPath folder setting rather than "InstancePath". The
                 // folder path is built by plain concatenation, so RepositoryPath must end with a
                 // separator.
-                string instancePath = Config.Get("RepositoryPath") + Config.Get("Render");
+                string instancePath = Config.Get("RepositoryPath") + Config.Get("RenderPath");
 
                 string formPath = ResolvePathUnder(instancePath, formId, filename);
 
