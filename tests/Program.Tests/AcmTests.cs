@@ -51,7 +51,7 @@ namespace LODR.Tests
         [Fact]
         public async Task AcmPagesOfferTheirReports()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             Assert.Contains("<option value=\"3\">Not considered</option>", await client.GetStringAsync("/ACM/Reports"));
             Assert.Contains("<option value=\"1\">Collated</option>", await client.GetStringAsync("/ACMData/ACMApproval"));
@@ -62,7 +62,7 @@ namespace LODR.Tests
         [Fact]
         public async Task FrequencyOptionsGiveEachPeriodsDates()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JArray quarters = JArray.Parse(await Text(client, "/ACM/GetFrequencyOptions", ("periodId", "2"), ("year", "2026")));
             JArray halves = JArray.Parse(await Text(client, "/ACMException/GetFrequencyOptions", ("periodId", "3")));
@@ -74,7 +74,7 @@ namespace LODR.Tests
         [Fact]
         public async Task TransactionReportCarriesTheYearAndHalfYearToDate()
         {
-            JToken[] rows = Mine(await Post(await SignedIn(), "/ACM/LoadACMReportsList", ("RptType", "1"), ("StartDate", Reported), ("EndDate", "2026-03-31")), "data", "PARTY_ENTITY_CODE");
+            JToken[] rows = Mine(await Post(await SignedIn(_factory), "/ACM/LoadACMReportsList", ("RptType", "1"), ("StartDate", Reported), ("EndDate", "2026-03-31")), "data", "PARTY_ENTITY_CODE");
 
             Assert.Equal(new[] { (600.0, 800.0, 750.0), (150, 800, 750) }, rows.Select(r => ((double)r["VALUE_OF_TRANSACTION"], (double)r["YTD"], (double)r["H1"])));
         }
@@ -82,7 +82,7 @@ namespace LODR.Tests
         [Fact]
         public async Task FinalReportSumsTheActualsByQuarterOfTheFinancialYear()
         {
-            JToken[] rows = Mine(await Post(await SignedIn(), "/ACM/LoadACMReportsList", ("RptType", "2"), ("StartDate", Reported), ("EndDate", "2026-03-31")), "data", "FIRST_PARTY_CODE");
+            JToken[] rows = Mine(await Post(await SignedIn(_factory), "/ACM/LoadACMReportsList", ("RptType", "2"), ("StartDate", Reported), ("EndDate", "2026-03-31")), "data", "FIRST_PARTY_CODE");
 
             JToken sale = rows.Single(r => (string)r["NATURE_OF_TRANS"] == "Sale of goods");
             JToken bonus = rows.Single(r => (string)r["NATURE_OF_TRANS"] == Bonus);
@@ -93,7 +93,7 @@ namespace LODR.Tests
         [Fact]
         public async Task AcmReportExportsFillTheirTemplatesFromRowEight()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             ExcelWorksheet transactions = await Sheet(client, $"/ACM/ExportToExcelACMReports?StartDate={Reported}&EndDate=2026-03-31&RptType=1");
             ExcelWorksheet final = await Sheet(client, $"/ACM/ExportToExcelACMReports?StartDate={Reported}&EndDate=2026-03-31&RptType=2");
@@ -105,7 +105,7 @@ namespace LODR.Tests
         [Fact]
         public async Task AcmDataListsTheTransactionsWithTheCompaniesAndExportsThem()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JToken[] rows = Mine(await Post(client, "/ACMData/LoadACMDataDetailsList", ("entityCode", A), ("excelUpload", "false"), ("reportingDate", Reported), ("userid", "All")), "dataresult", "ENTITY_CODE_1");
 
@@ -121,7 +121,7 @@ namespace LODR.Tests
         [Fact]
         public async Task AcmDataRowsAreRejectedWithAReasonAndDeletedByTheirSerialNumber()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             JToken[] rows = Mine(await Post(client, "/ACMData/LoadACMDataDetailsList", ("entityCode", A), ("excelUpload", "false"), ("reportingDate", Reported), ("userid", "All")), "dataresult", "ENTITY_CODE_1");
             string sale = (string)rows[0]["SR_NO"], bonus = (string)rows[1]["SR_NO"];
 
@@ -137,7 +137,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ApprovalReportsSplitConsideredTransactionsInRupeesAndTellWhetherTheGroupMustApprove()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JToken[] collated = await Approval(client, 1);
             JToken considered = Assert.Single(await Approval(client, 2));
@@ -157,7 +157,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ExceptionsAreTransactionsAboveTheirApprovalOrAboveTheThresholdWithoutTheGroupsApproval()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JToken[] rows = await Exceptions(client);
             Assert.Equal(new[] { ("Sale of goods", "Aggregate exceeds the threshold for the group's approval"), (Bonus, "Value exceeds the value approved by the audit committee") },
@@ -167,13 +167,6 @@ namespace LODR.Tests
 
             ExcelWorksheet export = await Sheet(client, $"/ACMException/ExportToExcelACMExReports?RptType=1&RptDate={Reported}");
             Assert.Contains(Enumerable.Range(4, export.Dimension.End.Row - 3), r => export.Cells[r, 2].Text == A && export.Cells[r, 28].Text.StartsWith("Value exceeds"));
-        }
-
-        private async Task<HttpClient> SignedIn()
-        {
-            HttpClient client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            await SignIn(client, "admin", "Admin@123");
-            return client;
         }
 
         private void Transaction(string nature, double approved, double value, DateTime transactionDate, DateTime reportingDate) =>

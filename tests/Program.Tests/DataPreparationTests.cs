@@ -44,7 +44,7 @@ namespace LODR.Tests
         [Fact]
         public async Task PageOffersTheUsersEntities()
         {
-            string page = await (await SignedIn()).GetStringAsync("/DataPreparation/Index");
+            string page = await (await SignedIn(_factory)).GetStringAsync("/DataPreparation/Index");
 
             Assert.Contains($"<option value=\"{Entity}\">", page);
             Assert.Contains("/DataPreparation/ImportDataFile", page);
@@ -53,7 +53,7 @@ namespace LODR.Tests
         [Fact]
         public async Task UploadStaysBesideTheEarlierUpload()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Earlier(100, "01-Jan-26 09:00");
 
             JObject reply = await Upload(client, Transaction(500, "15/01/2026", "2.5"));
@@ -68,7 +68,7 @@ namespace LODR.Tests
         [Fact]
         public async Task KeepingAnUploadDeletesTheOthersOfItsParties()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Earlier(100, "01-Jan-26 09:00");
             Earlier(200, "02-Jan-26 09:00");
 
@@ -82,7 +82,7 @@ namespace LODR.Tests
         [Fact]
         public async Task RefusedUploadsLeaveAnErrorFile()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JObject badCell = await Upload(client, Transaction(500, "15/01/2026", "abc"));
             Assert.True((bool)badCell["rErr"]);
@@ -97,7 +97,7 @@ namespace LODR.Tests
         [Fact]
         public async Task EditedTransactionIsSaved()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             await Upload(client, Transaction(500, "15/01/2026", "2.5"));
             int srNo = (int)Assert.Single(await Rows(client))["SR_NO"];
 
@@ -116,7 +116,7 @@ namespace LODR.Tests
         [Fact]
         public async Task DeletedTransactionLeavesTheList()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Earlier(100, "01-Jan-26 09:00");
             int srNo = (int)Assert.Single(await Rows(client))["SR_NO"];
 
@@ -130,20 +130,13 @@ namespace LODR.Tests
         [Fact]
         public async Task ExportListsThePeriodsTransactions()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Earlier(100, "01-Jan-26 09:00");
 
             ExcelWorksheet sheet = await AcmTests.Sheet(client, $"/DataPreparation/ExportToExcelRelatedParty?StartDate={Start}&EndDate={End}&entityCode={Entity}&userid=admin");
 
             Assert.Equal((Entity, "100"), (sheet.Cells[8, 2].Text, sheet.Cells[8, 13].Text));
             Assert.Equal("", sheet.Cells[9, 2].Text);
-        }
-
-        private async Task<HttpClient> SignedIn()
-        {
-            HttpClient client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            await SignIn(client, "admin", "Admin@123");
-            return client;
         }
 
         /// <summary>An upload of the administrator made before the test, of one transaction of this value.</summary>

@@ -51,18 +51,18 @@ namespace LODR.Tests
         [Fact]
         public async Task HomePagesShowTheDashboardAndTheUsersEntities()
         {
-            string dashboard = await (await SignedIn("admin")).GetStringAsync("/Home/Index");
+            string dashboard = await (await SignedIn(_factory, "admin")).GetStringAsync("/Home/Index");
             Assert.Contains($"<option value=\"{A}\">Company A</option>", dashboard);
             Assert.Contains("<canvas id=\"chart\"", dashboard);
 
             AddUser("clerk", B, questionId: "1");
-            Assert.Contains($"for {B}.", await (await SignedIn("clerk")).GetStringAsync("/Home/IndexSub"));
+            Assert.Contains($"for {B}.", await (await SignedIn(_factory, "clerk")).GetStringAsync("/Home/IndexSub"));
         }
 
         [Fact]
         public async Task ChartsGroupTheChosenTransactions()
         {
-            JObject charts = JObject.Parse(await Text(await SignedIn("admin"), "/Home/LoadFilterData", Filter(A)));
+            JObject charts = JObject.Parse(await Text(await SignedIn(_factory, "admin"), "/Home/LoadFilterData", Filter(A)));
 
             Assert.Equal(new[] { ("Sale of goods", 600m), ("Bonus", 150m) }, Categories(charts["TransactionAnalysis"]));
             Assert.Equal(new[] { ("Approved", 600m), ("Draft", 150m) }, Categories(charts["PaiChartDetails"]));
@@ -74,7 +74,7 @@ namespace LODR.Tests
         [Fact]
         public async Task DrillDownListsAChartsTransactionsAndTheStatusReport()
         {
-            HttpClient client = await SignedIn("admin");
+            HttpClient client = await SignedIn(_factory, "admin");
 
             JArray byId = JArray.Parse(await Text(client, "/Home/LoadByRportId?reportId=4", Filter(A)));
             JObject analysis = JObject.Parse(await Text(client, "/Home/ReportData?reportid=5", Filter(A)));
@@ -88,7 +88,7 @@ namespace LODR.Tests
         [Fact]
         public async Task StatusChartCountsTheEntitiesOfTheUsersGroup()
         {
-            HttpClient head = await SignedIn("head");
+            HttpClient head = await SignedIn(_factory, "head");
 
             Assert.Equal(new[] { "1", "0", "1" }, JArray.Parse(await Text(head, "/Home/GetStatusChartData", Filter())).Select(v => (string)v));
             JArray rows = (JArray)JObject.Parse(await head.GetStringAsync("/Home/LoadSubsidiaryStatus"))["data"];
@@ -98,7 +98,7 @@ namespace LODR.Tests
         [Fact]
         public async Task StatusOfChosenSubsidiariesListsEachOfThem()
         {
-            HttpClient client = await SignedIn("admin");
+            HttpClient client = await SignedIn(_factory, "admin");
 
             JObject reply = await Post(client, "/Home/LoadSubsidiaryStatusBySubsidiary", ("entityCode", A), ("entityCode", B), ("reportingDate", ""));
 
@@ -108,7 +108,7 @@ namespace LODR.Tests
         [Fact]
         public async Task StatusDownloadNamesEachEntitysResponsibleUsers()
         {
-            using var package = new ExcelPackage(new MemoryStream(await (await SignedIn("head")).GetByteArrayAsync("/Home/DownloadAllSubStatus")));
+            using var package = new ExcelPackage(new MemoryStream(await (await SignedIn(_factory, "head")).GetByteArrayAsync("/Home/DownloadAllSubStatus")));
 
             ExcelWorksheet sheet = package.Workbook.Worksheets[0];
             int row = Enumerable.Range(2, sheet.Dimension.End.Row - 1).Single(r => sheet.Cells[r, 1].Text == A);
@@ -118,7 +118,7 @@ namespace LODR.Tests
         [Fact]
         public async Task CurrencyConversionGivesTheRupeeValues()
         {
-            JObject reply = JObject.Parse(await (await SignedIn("admin")).GetStringAsync($"/Home/CurrencyConversion?StartDate=2026-01-01&EndDate=2026-01-31&Currency={prefix}CUR"));
+            JObject reply = JObject.Parse(await (await SignedIn(_factory, "admin")).GetStringAsync($"/Home/CurrencyConversion?StartDate=2026-01-01&EndDate=2026-01-31&Currency={prefix}CUR"));
 
             Assert.Equal(new[] { 48000m, 12000m }, reply["data"].Select(r => (decimal)r["VALUE_IN_INR"]));
         }
@@ -126,7 +126,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ReportExportHoldsTheReportsRowsOrSaysThereAreNone()
         {
-            HttpClient client = await SignedIn("admin");
+            HttpClient client = await SignedIn(_factory, "admin");
 
             HttpResponseMessage export = await client.PostAsync("/Home/ExportToExcelReports?reportid=5", Json(Filter(A)));
             HttpResponseMessage none = await client.PostAsync("/Home/ExportToExcelReports?reportid=5", Json(Filter(B)));
@@ -140,7 +140,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ChartImageBecomesAPdf()
         {
-            HttpClient client = await SignedIn("admin");
+            HttpClient client = await SignedIn(_factory, "admin");
             using var image = new Image<Rgba32>(60, 30);
             using var png = new MemoryStream();
             image.SaveAsPng(png);
@@ -151,13 +151,6 @@ namespace LODR.Tests
             Assert.Equal("application/pdf", pdf.Content.Headers.ContentType.MediaType);
             Assert.StartsWith("%PDF", await pdf.Content.ReadAsStringAsync());
             Assert.Equal(HttpStatusCode.InternalServerError, bad.StatusCode);
-        }
-
-        private async Task<HttpClient> SignedIn(string loginId)
-        {
-            HttpClient client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            await SignIn(client, loginId, "Admin@123");
-            return client;
         }
 
         private void Transaction(string nature, double approved, double value, int status, DateTime transactionDate) =>

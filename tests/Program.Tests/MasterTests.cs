@@ -37,7 +37,7 @@ namespace LODR.Tests
         [Fact]
         public async Task EachMasterPageOpensFromTheMastersPage()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             string masters = await client.GetStringAsync("/Masters/Masters");
             foreach (string page in new[] { "Subsidiary", "CurrencyRate", "HalfYearReport", "Relationship", "ACMReporting", "ACMMasterException", "OtherTransaction" })
@@ -50,7 +50,7 @@ namespace LODR.Tests
         [Fact]
         public async Task SampleFilledWithTwoSubsidiariesIsUploadedAndListedUnderTheHeadOffice()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JObject reply = await Upload(client, 1, Subsidiary("A", "ABCDE1234F"), Subsidiary("B", "ABCDE1235F"));
 
@@ -64,7 +64,7 @@ namespace LODR.Tests
         [Fact]
         public async Task UploadAddsOnlyNewRowsAndTakesTheNewRatesOfKnownOnes()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             await Upload(client, 2, Rate("A", 83.5));
 
             JObject reply = await Upload(client, 2, Rate("A", 84.25), Rate("B", 105));
@@ -78,7 +78,7 @@ namespace LODR.Tests
         [Fact]
         public async Task UploadWithAnEmptyRequiredCellIsRefusedWithTheErrorFile()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JObject reply = await Upload(client, 1, Subsidiary("A", "ABCDE1234F"), Subsidiary("B", null));
 
@@ -92,7 +92,7 @@ namespace LODR.Tests
         [Fact]
         public async Task UploadWithAnEntityAndCounterpartyTwiceIsRefusedWithTheProceduresRows()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JObject reply = await Upload(client, 1, Subsidiary("A", "ABCDE1234F"), Subsidiary("A", "ABCDE1234F"));
 
@@ -105,7 +105,7 @@ namespace LODR.Tests
         [Fact]
         public async Task SubsidiaryIsAddedOnceThenLoadedForEditAndUpdated()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             string[] model = { "0", prefix + "A", prefix + "PAN", "Sub A", null, "Subsidiary", "India", "Indian", "INR", "FY", "No", "Retail",
                                "", "Yes", null, "90", "100", "HO001", "ABCDE0000H", "Head office", "Main", "Indian" };
 
@@ -127,7 +127,7 @@ namespace LODR.Tests
         [Fact]
         public async Task AcmExceptionIsAddedOnlyForAPartyOfTheSubsidiaryMasterAndEditedBySrNo()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JObject refused = await Save(client, 6, new[] { "0", prefix + "A", "HO001" });
             Assert.Equal($"No record exists for this Party Entity code and Counter Party Entity Code :{prefix}A", (string)refused["message"]);
@@ -144,7 +144,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ToggleSwitchesARowInactiveAndBack()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             await Save(client, 3, new[] { "0", prefix + "Head" });
             string srNo = (string)Assert.Single(await List(client, 3, "", "REPORTING_HEAD"))["SR_NO"];
 
@@ -159,7 +159,7 @@ namespace LODR.Tests
         [Fact]
         public async Task LockingSetsTheLockDatesOfThatReportingDateOnly()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE, REPORTING_DATE) VALUES (:a, :d1), (:b, :d2)",
                 ("a", prefix + "A"), ("d1", new DateTime(2031, 3, 31)), ("b", prefix + "B"), ("d2", new DateTime(2031, 6, 30)));
 
@@ -173,7 +173,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ClosingAPeriodShowsTheSubsidiaryClosed()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE, PARENT_RELATION, REPORTING_DATE) VALUES (:c, 'HO001', :d)",
                 ("c", prefix + "A"), ("d", DateTime.Parse(Date)));
             string srNo = (string)Assert.Single(await List(client, 1, Date, "EntityCode"))["SrNo"];
@@ -187,7 +187,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ExportHoldsTheMastersRows()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             await Save(client, 4, new[] { "0", prefix + "Partner", "Joint control" });
 
             using var package = new ExcelPackage(new MemoryStream(await client.GetByteArrayAsync("/Master/ExportToExcelMaster?MasterValue=4")));
@@ -201,7 +201,7 @@ namespace LODR.Tests
         [Fact]
         public async Task DetailsPageAddsASubsidiaryThatThenLoads()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE, NAME_OF_THE_ENTITY, PARENT_RELATION) VALUES (:c, 'Sub A', 'HO001')", ("c", prefix + "A"));
             Assert.Contains($"<option value=\"{prefix}A\">Sub A</option>", await client.GetStringAsync("/Subsidiary/Home"));
 
@@ -216,7 +216,7 @@ namespace LODR.Tests
         [Fact]
         public async Task SavingAKnownSubsidiaryChangesItsLatestRowOnly()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE, NAME_OF_THE_ENTITY, REPORTING_DATE) VALUES (:c, 'Old', :d1), (:c2, 'Old', :d2)",
                 ("c", prefix + "A"), ("d1", new DateTime(2025, 3, 31)), ("c2", prefix + "A"), ("d2", new DateTime(2026, 3, 31)));
 
@@ -230,7 +230,7 @@ namespace LODR.Tests
         [Fact]
         public async Task SubsidiaryWithoutAnEntityCodeIsRefused()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JObject reply = await Post(client, "/Subsidiary/AddUpdateSubsidiary", ("SubsidiaryModel", Details("", "Nameless").Replace(prefix, "")));
 
@@ -242,7 +242,7 @@ namespace LODR.Tests
         [Fact]
         public async Task CheckTellsWhetherASubsidiaryHasDetails()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE) VALUES (:c)", ("c", prefix + "A"));
 
             Assert.True((bool)(await Post(client, "/Subsidiary/CheckSubsidiaryDetails", ("entityCode", prefix + "A")))["status"]);
@@ -253,7 +253,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ExportGivesOneSubsidiarysRowsOrAll()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE) VALUES (:a), (:b)", ("a", prefix + "A"), ("b", prefix + "B"));
 
             Assert.Equal(new[] { prefix + "A" }, await ExportedCodes(client, prefix + "A"));
@@ -273,13 +273,6 @@ namespace LODR.Tests
         {
             "admin", prefix + code, name, "ABCDE1234F", prefix + "A", "Subsidiary", "Indian", "INR", "FY", "India", "Retail", "No"
         });
-
-        private async Task<HttpClient> SignedIn()
-        {
-            HttpClient client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            await SignIn(client, "admin", "Admin@123");
-            return client;
-        }
 
         private object[] Subsidiary(string code, string pan) => new object[]
         {

@@ -26,7 +26,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ProviderListLinksEachProvidersEditPage()
         {
-            string page = await (await SignedIn()).GetStringAsync("/Provider/Provider");
+            string page = await (await SignedIn(_factory)).GetStringAsync("/Provider/Provider");
 
             Assert.Contains("<td>LODR database</td>", page);
             Assert.Contains("href=\"/Provider/Edit?ProviderId=1001\"", page);
@@ -35,7 +35,7 @@ namespace LODR.Tests
         [Fact]
         public async Task EditSavesTheProviderEncryptedUnderTheKeyTheExtractionReadsAndAuditsIt()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Assert.Contains($"value=\"{Database}\"", await client.GetStringAsync("/Provider/Edit?ProviderId=1001"));
 
             HttpResponseMessage response = await Edit(client, "Staging database", Database);
@@ -59,7 +59,7 @@ namespace LODR.Tests
             providers.Root.Add(other);
             providers.Save(ProviderFile);
 
-            HttpResponseMessage response = await Edit(await SignedIn(), "archive", Database);
+            HttpResponseMessage response = await Edit(await SignedIn(_factory), "archive", Database);
 
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("LODR database", Providers().Root.Element("Row").Attribute("ProviderName").Value);
@@ -68,17 +68,10 @@ namespace LODR.Tests
         [Fact]
         public async Task TestConnectionSucceedsOnTheDatabaseAndFailsOnAnotherPort()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             Assert.True(await TestConnection(client, Database));
             Assert.False(await TestConnection(client, Database.Replace("5432", "5439")));
-        }
-
-        private async Task<HttpClient> SignedIn()
-        {
-            HttpClient client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            await SignIn(client, "admin", "Admin@123");
-            return client;
         }
 
         private static Task<HttpResponseMessage> Edit(HttpClient client, string name, string connectionString) =>

@@ -47,7 +47,7 @@ namespace LODR.Tests
         [Fact]
         public async Task PageOffersTheUsersEntitiesAndTheMastersLists()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
             string page = await client.GetStringAsync("/Dashboard/Home");
 
             Assert.Contains($"<option value=\"{Entity}\">Sub A</option>", page);
@@ -58,7 +58,7 @@ namespace LODR.Tests
         [Fact]
         public async Task UploadedSampleIsListedAsDraftsOfTheUser()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
 
             JObject reply = await Upload(client, Transaction("HO001", 500, "15/01/2026"), Transaction("SUBB", 750, "10/02/2026"), Transaction("HO001", 1250.5, "20/03/2026"));
 
@@ -72,7 +72,7 @@ namespace LODR.Tests
         [Fact]
         public async Task UploadWithABadAmountIsRefusedWithTheErrorFile()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
             object[] bad = Transaction("HO001", 500, "15/01/2026");
             bad[12] = "5x0";
 
@@ -87,7 +87,7 @@ namespace LODR.Tests
         [Fact]
         public async Task StagedRowsOutsideThePeriodOrWithAnUnknownRelationshipAreRefused()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
             object[] unknown = Transaction("HO001", 500, "15/01/2026");
             unknown[7] = "Cousin";
 
@@ -101,7 +101,7 @@ namespace LODR.Tests
         [Fact]
         public async Task UploadOfAnUploadedPeriodAsksAndThenReplacesIt()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
             await Upload(client, Transaction("HO001", 500, "15/01/2026"));
 
             JObject reply = await Upload(client, Transaction("HO001", 600, "16/01/2026"), Transaction("SUBB", 700, "17/01/2026"));
@@ -116,7 +116,7 @@ namespace LODR.Tests
         [Fact]
         public async Task HeadOfficeUploadForAnEntityGoesThroughTheHeadOfficeImport()
         {
-            HttpClient client = await SignedIn("admin");
+            HttpClient client = await SignedIn(_factory, "admin");
 
             JObject reply = await Upload(client, Transaction("HO001", 500, "15/01/2026"));
             Assert.Equal(0, (int)reply["recordStatus"]);
@@ -130,7 +130,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ListForAReportingDateShowsThatDatesRows()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
             await Upload(client, Transaction("HO001", 500, "15/01/2026"));
 
             JObject onStart = await Post(client, "/Dashboard/LoadRelatedPartyList", ("entityCode", Entity), ("reportingDate", Start), ("userid", ""));
@@ -143,12 +143,12 @@ namespace LODR.Tests
         [Fact]
         public async Task SubmittedRowsAreApprovedOrRejectedWithAReasonTheUserSees()
         {
-            HttpClient clerk = await SignedIn(Clerk);
+            HttpClient clerk = await SignedIn(_factory, Clerk);
             await Upload(clerk, Transaction("HO001", 500, "15/01/2026"), Transaction("SUBB", 750, "10/02/2026"));
             int[] srNos = (await List(clerk, "All")).Select(r => (int)r["SR_NO"]).ToArray();
             Assert.Equal("Data Submitted to HO", (string)(await Status(clerk, srNos, 1, ""))["msg"]);
 
-            HttpClient admin = await SignedIn("admin");
+            HttpClient admin = await SignedIn(_factory, "admin");
             Assert.Equal("Data Approved", (string)(await Status(admin, srNos[..1], 3, ""))["msg"]);
             Assert.Equal("Data Rejected", (string)(await Status(admin, srNos[1..], 2, "Amount differs"))["msg"]);
 
@@ -160,7 +160,7 @@ namespace LODR.Tests
         [Fact]
         public async Task DeleteRemovesTheChosenRows()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
             await Upload(client, Transaction("HO001", 500, "15/01/2026"), Transaction("SUBB", 750, "10/02/2026"));
             int srNo = (int)(await List(client, "All"))[0]["SR_NO"];
 
@@ -173,7 +173,7 @@ namespace LODR.Tests
         [Fact]
         public async Task EditedRowKeepsItsPartiesAndTakesTheFormsValues()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
             await Upload(client, Transaction("HO001", 500, "15/01/2026"));
             int srNo = (int)Assert.Single(await List(client, "All"))["SR_NO"];
 
@@ -196,7 +196,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ExportFillsTheTemplateFromRowEight()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
             await Upload(client, Transaction("HO001", 500, "15/01/2026"));
 
             byte[] file = await client.GetByteArrayAsync($"/Dashboard/ExportToExcelRelatedParty?StartDate={Start}&EndDate={End}&entityCode={Entity}&userid={Clerk}");
@@ -212,7 +212,7 @@ namespace LODR.Tests
         [Fact]
         public async Task DateHelpersGiveTheYearTheLatestMasterDateAndWhetherRowsExist()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
 
             JObject range = await Post(client, "/Dashboard/GetDateRange", ("periodId", "3"), ("frequency", ""), ("year", "2026"));
             Assert.Equal(("2026-01-01", "2026-12-31"), ((string)range["startDate"], (string)range["endDate"]));
@@ -225,7 +225,7 @@ namespace LODR.Tests
         [Fact]
         public async Task UploadIsRefusedOutsideTheUploadWindow()
         {
-            HttpClient client = await SignedIn(Clerk);
+            HttpClient client = await SignedIn(_factory, Clerk);
             Execute("UPDATE TBL_SUBSIDARY_MASTER SET LOCKOPNDATE = :o, LOCKCLSDATE = :c WHERE ENTITY_CODE = :e",
                 ("o", DateTime.Today.AddDays(-10)), ("c", DateTime.Today.AddDays(-1)), ("e", Entity));
 
@@ -238,7 +238,7 @@ namespace LODR.Tests
         [Fact]
         public async Task InstanceUploadFillsTheConsideredSheetOrGivesItsErrorFile()
         {
-            HttpClient client = await SignedIn("admin");
+            HttpClient client = await SignedIn(_factory, "admin");
             object[] row = Transaction("HO001", 500, "15/01/2026")[..25];
 
             JObject reply = await Upload(client, "/Dashboard/ImportInstanceDataFile", "/Dashboard/DownloadInstanceSampleInputFile", ("reportingDate", End), row);
@@ -249,13 +249,6 @@ namespace LODR.Tests
             reply = await Upload(client, "/Dashboard/ImportInstanceDataFile", "/Dashboard/DownloadInstanceSampleInputFile", ("reportingDate", End), row);
             Assert.True((bool)reply["excelError"]);
             Assert.Equal("8", (await ErrorRow(client, "/Dashboard/DownloadInstanceExcelError", "Errors"))[0]);
-        }
-
-        private async Task<HttpClient> SignedIn(string loginId)
-        {
-            HttpClient client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            await SignIn(client, loginId, "Admin@123");
-            return client;
         }
 
         /// <summary>Columns 1-35 of the upload: the test's entity with a counterparty, amounts and dates as texts.</summary>

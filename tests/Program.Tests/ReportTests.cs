@@ -47,7 +47,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ReportPagesOfferTheirReportsAndPeriods()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             Assert.Contains("<option value=\"2\">Merged</option>", await client.GetStringAsync("/Report/Report"));
             Assert.Contains("<option value=\"7\">Related party disclosure as per IND AS 24</option>", await client.GetStringAsync("/Report/CompanyDisclosureReport"));
@@ -60,7 +60,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ReportsWaitForDraftsThenCollateMergeAndSplitTheConsidered()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             int draft = Transaction(A, B, "Rent", 10, new DateTime(2041, 1, 5), null, null, null, null, null, 0);
 
             Assert.Equal("Validation Error!", (string)(await Report(client, 1))["message"]);
@@ -75,7 +75,7 @@ namespace LODR.Tests
         [Fact]
         public async Task MovedTransactionChangesConsideredReport()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JObject reply = await Post(client, "/Report/MoveRecordData", ("RptDate", "2041-01-01"), ("RptType", "4"), ("Srno", sale.ToString()));
 
@@ -87,7 +87,7 @@ namespace LODR.Tests
         [Fact]
         public async Task MismatchListsBothSidesAndTheDifferenceAndExportsThem()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JToken[] rows = (await Report(client, 5))["reports"].ToArray();
             int first = Array.FindIndex(rows, r => (int)r["SR_NO"] == sale);
@@ -101,7 +101,7 @@ namespace LODR.Tests
         [Fact]
         public async Task DisclosureReportsSumTheRelationshipsAndTypes()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JToken summary = (await Report(client, 6))["reports"].Single(r => (string)r["REPORTING_HEAD"] == prefix + "Type");
             JToken balances = (await Report(client, 7))["reports"].Single(r => (string)r["REPORTING_HEAD"] == prefix + "Type");
@@ -113,7 +113,7 @@ namespace LODR.Tests
         [Fact]
         public async Task MisReportsPickTheirTransactions()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             JToken[] byParty = JArray.Parse((string)(await Report(client, 8))["reports"]).Where(r => ((string)r["PARTY_ENTITY_CODE"]).StartsWith(prefix)).ToArray();
             Assert.Equal((3, 1250m), (byParty.Length, byParty.Sum(r => (decimal)r["VALUE_OF_TRANSACTION"])));
@@ -128,7 +128,7 @@ namespace LODR.Tests
         [Fact]
         public async Task ExportsFillTheTemplateOrASheetOfTheReport()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
 
             ExcelWorksheet collated = await Sheet(client, $"/Report/ExportToExcelReports?{Period}&RptType=1");
             ExcelWorksheet notApproved = await Sheet(client, $"/Report/ExportToExcelReports?{Period}&RptType=10");
@@ -142,7 +142,7 @@ namespace LODR.Tests
         [Fact]
         public async Task SendToHoSendsTheUsersDraftsOfTheDate()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             int draft = Transaction(A, B, "Rent", 10, new DateTime(2041, 1, 5), null, null, null, null, null, 0);
 
             Assert.Equal("Records sent succesfully.", (string)(await Post(client, "/Report/sendToHO", ("RptDate", "2041-01-01")))["message"]);
@@ -152,19 +152,12 @@ namespace LODR.Tests
         [Fact]
         public async Task SalientTermsAreSavedOnTheTransaction()
         {
-            JObject reply = await Post(await SignedIn(), "/Report/UpdateData", ("srNo", sale.ToString()), ("salientTerms", "Monthly invoices"),
+            JObject reply = await Post(await SignedIn(_factory), "/Report/UpdateData", ("srNo", sale.ToString()), ("salientTerms", "Monthly invoices"),
                 ("justification", "Market price"), ("approvalDate", "2041-01-12"));
 
             Assert.Equal("Data updated successfully.", (string)reply["message"]);
             Assert.Equal("Monthly invoices|Market price|2041-01-12", Scalar("SELECT BREIF_PARTICULAR_OF_TRANSACTION || '|' || JUSTIFICATION_FOR_ALP || '|' || " +
                 "to_char(APPROVAL_DATE, 'YYYY-MM-DD') FROM TBL_RELATED_PARTY_DETAILS WHERE SR_NO = :s", ("s", sale)));
-        }
-
-        private async Task<HttpClient> SignedIn()
-        {
-            HttpClient client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            await SignIn(client, "admin", "Admin@123");
-            return client;
         }
 
         private int Transaction(string party, string counterparty, string nature, double value, DateTime date, string approvalId, DateTime? approvalDate,

@@ -130,6 +130,14 @@ namespace LODR.Tests
             }));
         }
 
+        /// <summary>A client of the web app, not following redirects, signed in as this user (password Admin@123).</summary>
+        internal static async Task<HttpClient> SignedIn(WebApplicationFactory<Program> factory, string loginId = "admin")
+        {
+            HttpClient client = factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+            await SignIn(client, loginId, "Admin@123");
+            return client;
+        }
+
         internal static string Token(string page) =>
             Regex.Match(page, @"name=""__RequestVerificationToken"" type=""hidden"" value=""([^""]+)""").Groups[1].Value;
 

@@ -44,7 +44,7 @@ namespace LODR.Tests
         [Fact]
         public async Task GenerationPageOffersTheActiveReturns()
         {
-            string page = await (await SignedIn()).GetStringAsync("/XBRL/Generation");
+            string page = await (await SignedIn(_factory)).GetStringAsync("/XBRL/Generation");
 
             Assert.Contains("<option value=\"1\">Related Party Transactions</option>", page);
         }
@@ -52,7 +52,7 @@ namespace LODR.Tests
         [Fact]
         public async Task GeneralInfoIsSavedAndShownAgain()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             Assert.Contains("value=\"Head Office\"", await GeneralInfo(client));
 
             string[] values = GeneralValues;
@@ -70,7 +70,7 @@ namespace LODR.Tests
         [Fact]
         public async Task GeneratedReturnIsRenderedAndListed()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             await Post(client, "/XBRL/AddUpdateGeneralInfo", ("GeneralDetailsObject", JsonConvert.SerializeObject(GeneralValues)), ("ReportingDate", Reported));
             Transaction(25000000, "8.5");
 
@@ -91,7 +91,7 @@ namespace LODR.Tests
         [Fact]
         public async Task InvalidFactIsReportedInTheErrorDocument()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             await Post(client, "/XBRL/AddUpdateGeneralInfo", ("GeneralDetailsObject", JsonConvert.SerializeObject(GeneralValues)), ("ReportingDate", Reported));
             Transaction(25000000, "8.5%");
 
@@ -105,7 +105,7 @@ namespace LODR.Tests
         [Fact]
         public async Task RenderingWithoutThePeriodEndIsRecordedAsFailed()
         {
-            HttpClient client = await SignedIn();
+            HttpClient client = await SignedIn(_factory);
             string[] values = GeneralValues;
             values[9] = "";
             await Post(client, "/XBRL/AddUpdateGeneralInfo", ("GeneralDetailsObject", JsonConvert.SerializeObject(values)), ("ReportingDate", Reported));
@@ -135,7 +135,7 @@ namespace LODR.Tests
         [Fact]
         public async Task GenerationWithoutGeneralInfoIsRefused()
         {
-            string reply = await (await (await SignedIn()).PostAsync("/XBRL/FunPubInsertInstanceLog",
+            string reply = await (await (await SignedIn(_factory)).PostAsync("/XBRL/FunPubInsertInstanceLog",
                 new FormUrlEncodedContent(new Dictionary<string, string> { ["DDLFormId"] = "1", ["ParamDTRptDate"] = "31-Mar-2031" }))).Content.ReadAsStringAsync();
 
             Assert.Equal("[false,2]", reply);
@@ -146,12 +146,5 @@ namespace LODR.Tests
             {
                 ["EntityCode"] = "HO001", ["ReportingDate"] = Reported
             }))).Content.ReadAsStringAsync();
-
-        private async Task<HttpClient> SignedIn()
-        {
-            HttpClient client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            await SignIn(client, "admin", "Admin@123");
-            return client;
-        }
     }
 }
