@@ -243,6 +243,9 @@ INSERT INTO TBL_BASIS_OF_ALP_MASTER (DESCRIPTION) VALUES
 INSERT INTO TBL_NATURE_OF_TRANSACTION_MASTER (DESCRIPTION) VALUES
     ('Sale of goods'), ('Purchase of goods'), ('Rendering of services'), ('Receiving of services'), ('Loans given');
 
+-- The head office (setting HOId, the administrator's entity): the parent of the group.
+INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE, NAME_OF_THE_ENTITY) VALUES ('HO001', 'Head Office');
+
 -- Related-party transactions: DashboardController, ACM and data-preparation jobs through their
 -- procedures; ClsCommonMethods' status/reason/delete SQL by SR_NO.
 CREATE TABLE TBL_RELATED_PARTY_DETAILS (
@@ -816,7 +819,8 @@ $$;
 -- the period, or a relationship the relationship master does not hold, is refused. Otherwise the
 -- staged rows join the user's transactions as drafts (RECORD_STATUS 0) with new SR_NOs and leave the
 -- staging table; with REPLACE, they replace the user's transactions of the period for the same parties
--- (data preparation keeps each upload, told apart by UPLOAD_DATE).
+-- (data preparation keeps each upload, told apart by UPLOAD_DATE). An approval or valid-till date the
+-- upload left at 0001-01-01 (the model's DateTime.MinValue) is no date, stored as NULL as the edit does.
 CREATE FUNCTION PROMOTE_STAGED(START_DATE DATE, END_DATE DATE, UID VARCHAR, REPLACE BOOLEAN)
 RETURNS TABLE (SR_NO INTEGER, PARTY_ENTITY_CODE VARCHAR, COUNTERPARTY_ENTITY_CODE VARCHAR, ERROR_MESSAGE VARCHAR)
 LANGUAGE plpgsql AS $$
@@ -854,10 +858,11 @@ BEGIN
            coalesce(t.CLOSING_BAL, 0), t.NATURE_OF_INDEBTNESS, t.DETAILS_OF_OTHER_DEBTNESS, t.COST, t.TENURE,
            t.DETAILS_OF_LOANS, t.NATURE, t.INTREST_RATE, t.TENURE_LOANS, t.SECURED_OR_UNSECURED,
            t.PURPOSE_OF_FUND_UTILISATION, t.NOTES, t.APPROVAL_TYPE, t.APPROVAL_BY, t.NATURE_OF_TRANSACTION,
-           t.BREIF_PARTICULAR_OF_TRANSACTION, t.BASIC_OF_ALP, t.APPROVAL_ID, t.APPROVAL_VALID_TILL, t.REIMBURSEMENT,
+           t.BREIF_PARTICULAR_OF_TRANSACTION, t.BASIC_OF_ALP, t.APPROVAL_ID, nullif(t.APPROVAL_VALID_TILL, DATE '0001-01-01'), t.REIMBURSEMENT,
            t.ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME, t.REPORTING_DATE, t.UPLOAD_DATE, 0, t.RIL_ACM_APPROVAL,
            coalesce(t.VALUE_OF_RELATED_PARTY_TRANSACTION, 0), coalesce(t.VALUE_OF_TRANSACTION, 0), t.USER_ID, t.YTD,
-           t.H1, t.PAR_CHILD_STATUS, t.TRANSACTION_DATE, t.SEGMENT_OF_COMPANY1, t.APPROVAL_DATE, t.JUSTIFICATION_FOR_ALP
+           t.H1, t.PAR_CHILD_STATUS, t.TRANSACTION_DATE, t.SEGMENT_OF_COMPANY1, nullif(t.APPROVAL_DATE, DATE '0001-01-01'),
+           t.JUSTIFICATION_FOR_ALP
     FROM TBL_RELATED_PARTY_DETAILS_TEMP t
     WHERE t.USER_ID = UID AND t.REPORTING_DATE BETWEEN START_DATE AND END_DATE
     ORDER BY t.SR_NO;
@@ -907,7 +912,8 @@ END
 $$;
 
 -- Edit form (FetchEditRecordData): one transaction, dates as the form reads them (DD/MM/YYYY; the
--- transaction date as M/d/yyyy h:mm:ss AM), absent dates and approval as 01/01/0001 and 0; the
+-- valid-till date as YYYY-MM-DD, which the form reads with the invariant culture; the transaction
+-- date as M/d/yyyy h:mm:ss AM), absent dates and approval as 01/01/0001 and 0; the
 -- approval under both names the forms read (related party, data preparation).
 CREATE FUNCTION SP_GET_EDIT_DETAILS(P_SR_NO INTEGER)
 RETURNS SETOF REFCURSOR
@@ -922,7 +928,7 @@ BEGIN
                NATURE_OF_INDEBTNESS, DETAILS_OF_OTHER_DEBTNESS, COST, TENURE, DETAILS_OF_LOANS, NATURE, INTREST_RATE,
                TENURE_LOANS, SECURED_OR_UNSECURED, PURPOSE_OF_FUND_UTILISATION, NOTES, APPROVAL_TYPE, APPROVAL_BY,
                SEGMENT_OF_COMPANY1, NATURE_OF_TRANSACTION, BREIF_PARTICULAR_OF_TRANSACTION, BASIC_OF_ALP, APPROVAL_ID,
-               to_char(coalesce(APPROVAL_VALID_TILL, DATE '0001-01-01'), 'DD/MM/YYYY') AS APPROVAL_VALID_TILL,
+               to_char(coalesce(APPROVAL_VALID_TILL, DATE '0001-01-01'), 'YYYY-MM-DD') AS APPROVAL_VALID_TILL,
                REIMBURSEMENT, ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME,
                to_char(REPORTING_DATE, 'DD/MM/YYYY') AS REPORTING_DATE, UPLOAD_DATE, RECORD_STATUS,
                coalesce(SOLLERA_ACM_APPROVAL, 0) AS SOLLERA_ACM_APPROVAL, coalesce(SOLLERA_ACM_APPROVAL, 0) AS RIL_ACM_APPROVAL,
@@ -1403,7 +1409,7 @@ $$;
 -- REPORT_PICK's transactions, or for FLAG 5 the mismatches (pairs both companies reported with
 -- different values: both rows and a DIFFERENCE row). Reports 1-4 need the period's transactions sent
 -- to the head office: while some are drafts V_STATUS is 1 and the rows are those drafts. EXPORT gives
--- the template's columns.
+-- the template's columns. MIS reports 12-14 reach the export only: their lists' rows.
 CREATE FUNCTION REPORT_SHEET(START_DATE DATE, END_DATE DATE, FLAG INTEGER, ENTITY_CODE_1 VARCHAR, EXPORT BOOLEAN)
 RETURNS SETOF REFCURSOR
 LANGUAGE plpgsql AS $$
@@ -1430,6 +1436,8 @@ BEGIN
                   UNION ALL
                   SELECT pr.A_NO, 2, NULL, NULL, NULL, NULL, NULL, NULL, 'DIFFERENCE', pr.DIFF FROM pairs pr) x
             ORDER BY x.k, x.o, x.SR_NO;
+    ELSIF FLAG BETWEEN 12 AND 14 THEN
+        OPEN col_sheet FOR SELECT * FROM REPORT_EXCEPTIONS(FLAG, ENTITY_CODE_1, START_DATE, END_DATE);
     ELSIF EXPORT THEN
         OPEN col_sheet FOR
             SELECT d.SR_NO, d.PARTY_ENTITY_CODE, d.NAME_OF_PARTY, d.PARTY_PAN, d.COUNTERPARTY_ENTITY_CODE, d.NAME_OF_COUNTERPARTY,

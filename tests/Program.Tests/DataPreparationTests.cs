@@ -44,9 +44,11 @@ namespace LODR.Tests
         [Fact]
         public async Task PageOffersTheUsersEntities()
         {
+            AddUser("clerk", Entity, questionId: "1");
             string page = await (await SignedIn(_factory)).GetStringAsync("/DataPreparation/Index");
 
             Assert.Contains($"<option value=\"{Entity}\">", page);
+            Assert.Equal(new[] { "All", "clerk" }, RelatedPartyTests.UserOptions(page));
             Assert.Contains("/DataPreparation/ImportDataFile", page);
         }
 
@@ -107,10 +109,12 @@ namespace LODR.Tests
             model[0] = srNo.ToString();
             model[7] = (string)party["RELATION_OF_COUNTERPARTY"];
             (model[9], model[12], model[13], model[25], model[30], model[33]) = ("2500", "10", "20", "1.5", "800", "2026-02-10");
+            model[35] = ((DateTime)party["APPROVAL_VALID_TILL"]).ToString("yyyy-MM-dd");
             JObject saved = await Post(client, "/DataPreparation/AddUpdateRecordData", ("Model", JsonConvert.SerializeObject(model)), ("Sr_No", srNo.ToString()));
 
             Assert.Equal("Record updated successfully", (string)saved["message"]);
-            Assert.Equal((800, 1.5), ((double)(await Rows(client))[0]["VALUE_OF_TRANSACTION"], (double)(await Rows(client))[0]["ACM_APPROVAL"]));
+            JToken row = (await Rows(client))[0];
+            Assert.Equal((800, 1.5, new DateTime(2026, 3, 31)), ((double)row["VALUE_OF_TRANSACTION"], (double)row["ACM_APPROVAL"], (DateTime)row["APPROVAL_VALID_TILL"]));
         }
 
         [Fact]
@@ -146,15 +150,18 @@ namespace LODR.Tests
                     "USER_ID, RECORD_STATUS) VALUES (:c, 'Sub A', 'HO001', 'Head Office', :r, 'Sale of goods', :v, :t, :s, :u, 'admin', 0)",
                 ("c", Entity), ("r", Relation), ("v", value), ("t", new DateTime(2026, 1, 10)), ("s", new DateTime(2026, 1, 1)), ("u", uploadDate));
 
-        /// <summary>Columns 1-35 of the upload: the test's entity with the head office, the ACM approval, year and half-year to date.</summary>
-        private object[] Transaction(double value, string transactionDate, string acmApproval) => new object[]
+        private object[] Transaction(double value, string transactionDate, string acmApproval) => Transaction(Entity, Relation, value, transactionDate, acmApproval);
+
+        /// <summary>Columns 1-35 of the upload: the entity with the head office, the ACM approval, year and half-year to date.</summary>
+        internal static object[] Transaction(string entity, string relation, double value, string transactionDate, string acmApproval) => new object[]
         {
-            null, Entity, "Sub A", "ABCDE1234F", "HO001", "Head Office", "ABCDE0000H", Relation, "Sale of goods", "Goods",
+            null, entity, "Sub A", "ABCDE1234F", "HO001", "Head Office", "ABCDE0000H", relation, "Sale of goods", "Goods",
             "1000", "Approved", value.ToString(), "0", "0", null, null, null, null, null, null, null, null, null, null, transactionDate,
             "Sale of goods", "Cost plus method", "Omnibus-Audit Committee", "AC1-31/03/2026", acmApproval, null, "Income", "500", "500"
         };
 
-        private static async Task<JObject> Upload(HttpClient client, params object[][] rows)
+        /// <summary>The sample file with these rows from row 8, uploaded on this page for the first quarter of 2026.</summary>
+        internal static async Task<JObject> Upload(HttpClient client, params object[][] rows)
         {
             var form = new MultipartFormDataContent
             {

@@ -51,9 +51,11 @@ namespace LODR.Tests
         [Fact]
         public async Task HomePagesShowTheDashboardAndTheUsersEntities()
         {
-            string dashboard = await (await SignedIn(_factory, "admin")).GetStringAsync("/Home/Index");
+            HttpClient admin = await SignedIn(_factory, "admin");
+            string dashboard = await admin.GetStringAsync("/Home/Index");
             Assert.Contains($"<option value=\"{A}\">Company A</option>", dashboard);
             Assert.Contains("<canvas id=\"chart\"", dashboard);
+            Assert.Contains("<h1>Privacy</h1>", await admin.GetStringAsync("/Home/Privacy"));
 
             AddUser("clerk", B, questionId: "1");
             Assert.Contains($"for {B}.", await (await SignedIn(_factory, "clerk")).GetStringAsync("/Home/IndexSub"));

@@ -90,6 +90,18 @@ namespace LODR.Tests
         }
 
         [Fact]
+        public async Task RelationshipErrorFileNamesTheBadCellOnce()
+        {
+            HttpClient client = await SignedIn(_factory);
+
+            Assert.True((bool)(await Upload(client, 4, new object[] { prefix + "@Enemy", "bad" }))["isValidationError"]);
+
+            using var package = new ExcelPackage(new MemoryStream(await client.GetByteArrayAsync("/Master/DownloadExcelError")));
+            ExcelWorksheet sheet = package.Workbook.Worksheets[0];
+            Assert.Equal((2, "2", "1", prefix + "@Enemy"), (sheet.Dimension.End.Row, sheet.Cells[2, 1].Text, sheet.Cells[2, 2].Text, sheet.Cells[2, 3].Text));
+        }
+
+        [Fact]
         public async Task UploadWithAnEntityAndCounterpartyTwiceIsRefusedWithTheProceduresRows()
         {
             HttpClient client = await SignedIn(_factory);

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -52,6 +53,8 @@ namespace LODR.Tests
 
             Assert.Contains($"<option value=\"{Entity}\">Sub A</option>", page);
             Assert.Contains($"<option value=\"{Relation}\">{Relation}</option>", page);
+            Assert.Equal(new[] { Clerk }, UserOptions(page));
+            Assert.Equal(new[] { Clerk }, UserOptions(await client.GetStringAsync("/DataPreparation/Index")));
             Assert.Contains("href=\"/Dashboard/Home\"", await client.GetStringAsync("/Dashboard/Index"));
         }
 
@@ -184,13 +187,14 @@ namespace LODR.Tests
             model[0] = srNo.ToString();
             model[7] = (string)party["RELATION_OF_COUNTERPARTY"];
             (model[9], model[12], model[13], model[19], model[25], model[26], model[30], model[33]) = ("2500", "10", "20", "Term loan", "1.2345", "No", "800", "2026-02-10");
+            model[35] = ((DateTime)party["APPROVAL_VALID_TILL"]).ToString("yyyy-MM-dd");
             JObject saved = await Post(client, "/Dashboard/AddUpdateRecordData", ("Model", JsonConvert.SerializeObject(model)), ("Sr_No", srNo.ToString()));
 
             Assert.Equal("Record updated successfully", (string)saved["msg"]);
             party = JObject.Parse(await client.GetStringAsync("/Dashboard/LoadEditRecordData?Sr_no=" + srNo))["relatedParty"];
             Assert.Equal(("HO001", 800, 10, "Term loan", 1.2345, "No"), ((string)party["COUNTERPARTY_ENTITY_CODE"], (double)party["VALUE_OF_TRANSACTION"],
                 (double)party["OPENING_BAL"], (string)party["NATURE"], (double)party["RIL_ACM_APPROVAL"], (string)party["REIMBURSEMENT"]));
-            Assert.Equal(new DateTime(2026, 2, 10), (DateTime)party["TRANSACTION_DATE"]);
+            Assert.Equal((new DateTime(2026, 2, 10), new DateTime(2026, 3, 31)), ((DateTime)party["TRANSACTION_DATE"], (DateTime)party["APPROVAL_VALID_TILL"]));
         }
 
         [Fact]
@@ -258,6 +262,10 @@ namespace LODR.Tests
             "1000", "Approved", value.ToString(), "0", "0", null, null, null, null, null, null, null, null, null, null, transactionDate,
             "Sale of goods", "Cost plus method", "Omnibus-Audit Committee", "AC1-31/03/2026", "0", null, "Income", "01/01/2026", null
         };
+
+        /// <summary>The login ids the page's user drop-down offers.</summary>
+        internal static string[] UserOptions(string page) =>
+            Regex.Matches(Regex.Match(page, "<select id=\"user\".*?</select>", RegexOptions.Singleline).Value, "<option value=\"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
 
         private static Task<JObject> Upload(HttpClient client, params object[][] rows) =>
             Upload(client, "/Dashboard/ImportDataFile", "/Dashboard/DownloadSampleInputFile", ("StartDate", Start), rows);

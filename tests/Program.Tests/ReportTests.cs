@@ -42,6 +42,7 @@ namespace LODR.Tests
             Execute("DELETE FROM TBL_RELATED_PARTY_DETAILS WHERE PARTY_ENTITY_CODE IN (:a, :b)", ("a", A), ("b", B));
             Execute("DELETE FROM TBL_SUBSIDARY_MASTER WHERE ENTITY_CODE IN (:a, :b)", ("a", A), ("b", B));
             Execute("DELETE FROM TBL_REPORTING_LIST WHERE NOT_CONSIDER = :n", ("n", prefix + "Bonus"));
+            Execute("DELETE FROM TBL_RELATIONSHIP_DROPDOWN WHERE RELATIONSHIP = :r", ("r", prefix + "Rel"));
         }
 
         [Fact]
@@ -126,6 +127,20 @@ namespace LODR.Tests
         }
 
         [Fact]
+        public async Task UploadedTransactionWithoutAnApprovalIsNotBeyondValidity()
+        {
+            HttpClient client = await SignedIn(_factory);
+            Execute("INSERT INTO TBL_RELATIONSHIP_DROPDOWN (RELATIONSHIP) VALUES (:r)", ("r", prefix + "Rel"));
+            object[] late = DataPreparationTests.Transaction(A, prefix + "Rel", 300, "15/02/2026", "0"), unapproved = DataPreparationTests.Transaction(A, prefix + "Rel", 400, "15/02/2026", "0");
+            (late[29], unapproved[29]) = ("AC1-31/01/2026", null);
+
+            Assert.Equal("Excel file uploaded successfully", (string)(await DataPreparationTests.Upload(client, late, unapproved))["message"]);
+
+            JArray rows = JArray.Parse((string)JObject.Parse(await client.GetStringAsync("/Report/LoadReportsList?StartDate=2026-01-01&EndDate=2026-03-31&RptType=11"))["reports"]);
+            Assert.Equal(new[] { 300.0 }, rows.Where(r => (string)r["PARTY_ENTITY_CODE"] == A).Select(r => (double)r["VALUE_OF_TRANSACTION"]));
+        }
+
+        [Fact]
         public async Task ExportsFillTheTemplateOrASheetOfTheReport()
         {
             HttpClient client = await SignedIn(_factory);
@@ -137,6 +152,11 @@ namespace LODR.Tests
             Assert.Equal(("Collated", "600", "10/01/2041", "AP1-31/03/2041"), (collated.Name, collated.Cells[row, 13].Text, collated.Cells[row, 26].Text, collated.Cells[row, 30].Text));
             Assert.Equal("Transactions not Approved", notApproved.Name);
             Assert.Contains(Enumerable.Range(2, notApproved.Dimension.End.Row - 1), r => notApproved.Cells[r, 1].Text == reverse.ToString());
+            foreach (var (type, expected) in new[] { (12, new[] { reverse }), (13, new[] { sale, bonus }), (14, new[] { reverse }) })
+            {
+                ExcelWorksheet sheet = await Sheet(client, $"/Report/ExportToExcelReports?{Period}&RptType={type}");
+                Assert.Equal(expected, Enumerable.Range(2, sheet.Dimension.End.Row - 1).Where(r => sheet.Cells[r, 2].Text.StartsWith(prefix)).Select(r => int.Parse(sheet.Cells[r, 1].Text)));
+            }
         }
 
         [Fact]

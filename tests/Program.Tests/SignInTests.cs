@@ -1,7 +1,9 @@
 using System.Net;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
 using Xunit;
 
 namespace LODR.Tests
@@ -71,6 +73,29 @@ namespace LODR.Tests
 
             Assert.Contains("User is Locked due to 5 unsuccessful attempts", page);
             Assert.Equal("5", User("admin").Attribute("FailedLoginCount").Value);
+        }
+
+        [Fact]
+        public async Task SamlSignsInOnlyWhenItIsOn()
+        {
+            HttpClient client = Client();
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["LoginId"] = "admin", ["__RequestVerificationToken"] = Token(await client.GetStringAsync("/")) });
+
+            Assert.Equal("/", (await client.PostAsync("/SAML/SAML", form)).Headers.Location.OriginalString);
+            Assert.Equal("/", (await client.GetAsync("/Home")).Headers.Location.OriginalString);
+
+            var settings = (IConfiguration)typeof(CommonClass.Config).GetField("configuration", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            settings["IsSAMLAuthentication"] = "true";
+            try
+            {
+                form = new FormUrlEncodedContent(new Dictionary<string, string> { ["LoginId"] = "admin", ["__RequestVerificationToken"] = Token(await client.GetStringAsync("/SAML/SAML")) });
+                Assert.Equal("/Home", (await client.PostAsync("/SAML/SAML", form)).Headers.Location.OriginalString);
+            }
+            finally
+            {
+                settings["IsSAMLAuthentication"] = "false";
+            }
+            Assert.Contains("Signed in as Administrator", await client.GetStringAsync("/Home/Index"));
         }
 
         [Fact]

@@ -10,35 +10,25 @@ namespace LODR.Tests
 {
     /// <summary>
     /// The XBRL generation jobs through the web app, as the administrator, whose entity is the head
-    /// office (put in the subsidiary master for the test when absent), for a reporting date no other
-    /// test uses. Generation takes the approved transactions of the half year ending on that date.
+    /// office (seeded in the subsidiary master), for a reporting date no other test uses. Generation
+    /// takes the approved transactions of the half year ending on that date.
     /// </summary>
     public class XbrlTests : IClassFixture<WebApplicationFactory<Program>>, IDisposable
     {
         private const string Reported = "2031-03-31";
         private readonly WebApplicationFactory<Program> _factory;
-        private readonly bool addedHeadOffice;
         private readonly string party = "Party " + Guid.NewGuid().ToString("N")[..8];
 
         public XbrlTests(WebApplicationFactory<Program> factory)
         {
             _factory = factory;
             TestRepository.Reset();
-            addedHeadOffice = Convert.ToInt64(Scalar("SELECT count(*) FROM TBL_SUBSIDARY_MASTER WHERE ENTITY_CODE = 'HO001'")) == 0;
-            if (addedHeadOffice)
-            {
-                Execute("INSERT INTO TBL_SUBSIDARY_MASTER (ENTITY_CODE, NAME_OF_THE_ENTITY, REPORTING_DATE) VALUES ('HO001', 'Head Office', :d)", ("d", new DateTime(2026, 3, 31)));
-            }
         }
 
         public void Dispose()
         {
             Execute("DELETE FROM TBL_RELATED_GEN_INFO WHERE SUBSIDARY_ID = 'HO001' AND RDATE = :d", ("d", DateTime.Parse(Reported)));
             Execute("DELETE FROM TBL_RELATED_PARTY_DETAILS WHERE NAME_OF_PARTY = :p", ("p", party));
-            if (addedHeadOffice)
-            {
-                Execute("DELETE FROM TBL_SUBSIDARY_MASTER WHERE ENTITY_CODE = 'HO001'");
-            }
         }
 
         [Fact]
@@ -123,7 +113,7 @@ namespace LODR.Tests
         private void Transaction(double value, string interestRate) =>
             Execute("INSERT INTO TBL_RELATED_PARTY_DETAILS (PARTY_ENTITY_CODE, NAME_OF_PARTY, NAME_OF_COUNTERPARTY, RELATION_OF_COUNTERPARTY, " +
                     "TYPE_OF_RELATED_PARTY_TRANSACTION, VALUE_OF_RELATED_PARTY_TRANSACTION, VALUE_OF_TRANSACTION, CLOSING_BAL, INTREST_RATE, " +
-                    "REPORTING_DATE, USER_ID, RECORD_STATUS) VALUES ('HO001', :p, 'Counterparty', 'Subsidiary', 'Loan', :v, :v, 0, :i, :r, 'admin', 1)",
+                    "REPORTING_DATE, USER_ID, RECORD_STATUS) VALUES ('HO001', :p, 'Counterparty', 'Subsidiary', 'Loan', :v, :v, 0, :i, :r, 'admin', 3)",
                 ("p", party), ("v", value), ("i", interestRate), ("r", new DateTime(2031, 1, 1)));
 
         private static async Task<JObject> Generate(HttpClient client)

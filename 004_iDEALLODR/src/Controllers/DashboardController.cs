@@ -68,7 +68,7 @@ namespace iDEAL_LODR.Controllers
                     return subValues.Any(sub => subTypeSet.Contains(sub));
                 }).ToList();
 
-                if (sessRole != "Users")
+                if (sessRole != "User")
                 {
                     objList.Add(new SelectListItem { Text = "All", Value = "All" });
                     foreach (ClsUserModel item in result.DistinctBy(x => x.PropPubStrUserId))

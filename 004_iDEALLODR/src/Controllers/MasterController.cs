@@ -1251,15 +1251,15 @@ namespace iDEAL_LODR.Controllers
                                 for (int row = rowStart; row <= rowEnd; row++)
                                 {
                                     IdealModel.Relationship Obj = new IdealModel.Relationship();
-                                    error = new ExcelErrors();
-                                    string errorvalue = "";
-                                    isError = false;
                                     var checkRow = workSheet.Cells[row, 1].Value;
                                     if (checkRow != null && !string.IsNullOrWhiteSpace(Convert.ToString(checkRow)))
                                     {
                                         for (int col = 1; col <= colEnd; col++)
                                         {
                                             var value = workSheet.Cells[row, col].Value;
+                                            error = new ExcelErrors();
+                                            string errorvalue = "";
+                                            isError = false;
                                             if (col == 1)
                                             {
                                                 if (CommonClass.ClsCommonSanitization.ValidateInput(Convert.ToString(value), false, false, false, true))

@@ -1,6 +1,7 @@
 // Stand-in for the SAML sign-in: no identity provider can be had here. The page takes the login
 // id the provider would assert and signs it in through the same steps as the password sign-in
-// after its credential check.
+// after its credential check. With IsSAMLAuthentication off there is no provider: both actions
+// send the browser to the sign-in page.
 using System;
 using DNTCaptcha.Core;
 using Microsoft.AspNetCore.Mvc;
@@ -18,6 +19,10 @@ namespace iDEAL_LODR.Controllers
 
         public IActionResult SAML()
         {
+            if (!IsSAMLAuthentication)
+            {
+                return RedirectToAction("Index", "Login");
+            }
             return View();
         }
 
@@ -25,6 +30,10 @@ namespace iDEAL_LODR.Controllers
         [ValidateAntiForgeryToken]
         public IActionResult SAML(string LoginId)
         {
+            if (!IsSAMLAuthentication)
+            {
+                return RedirectToAction("Index", "Login");
+            }
             try
             {
                 if (new ClsLoginModel().getAccountStatus(LoginId))
@@ -39,5 +48,8 @@ namespace iDEAL_LODR.Controllers
                 return RedirectToAction("Index", "Error");
             }
         }
+
+        private static bool IsSAMLAuthentication =>
+            bool.TryParse(CommonClass.Config.Get("IsSAMLAuthentication"), out bool isSAMLAuthentication) && isSAMLAuthentication;
     }
 }

@@ -69,7 +69,7 @@ namespace WelmeTro.Controllers
 
                 #endregion
                 #region Related Party Dropdowns
-                if (allProfiles != "Users")
+                if (allProfiles != "User")
                 {
                     List<SelectListItem> userLogin = new List<SelectListItem>();
                     userLogin.Add(new SelectListItem { Text = "All", Value = "All" });
