@@ -126,6 +126,7 @@ namespace LODR.Tests
             }
         }
 
+        /// <summary>Uploaded on the data preparation page, for its first quarter of 2026.</summary>
         [Fact]
         public async Task UploadedTransactionWithoutAnApprovalIsNotBeyondValidity()
         {
