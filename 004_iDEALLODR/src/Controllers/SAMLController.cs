@@ -1,10 +1,11 @@
 // Stand-in for the SAML sign-in: no identity provider can be had here. The page takes the login
 // id the provider would assert and signs it in through the same steps as the password sign-in
-// after its credential check. With IsSAMLAuthentication off there is no provider: both actions
-// send the browser to the sign-in page.
+// after its credential check. With IsSAMLAuthentication off there is no provider: before either
+// action runs, OnActionExecuting sends the browser to the sign-in page.
 using System;
 using DNTCaptcha.Core;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Options;
 using WelmeTro.Models;
 
@@ -19,10 +20,6 @@ namespace iDEAL_LODR.Controllers
 
         public IActionResult SAML()
         {
-            if (!IsSAMLAuthentication)
-            {
-                return RedirectToAction("Index", "Login");
-            }
             return View();
         }
 
@@ -30,10 +27,6 @@ namespace iDEAL_LODR.Controllers
         [ValidateAntiForgeryToken]
         public IActionResult SAML(string LoginId)
         {
-            if (!IsSAMLAuthentication)
-            {
-                return RedirectToAction("Index", "Login");
-            }
             try
             {
                 if (new ClsLoginModel().getAccountStatus(LoginId))
@@ -46,6 +39,14 @@ namespace iDEAL_LODR.Controllers
             catch (Exception)
             {
                 return RedirectToAction("Index", "Error");
+            }
+        }
+
+        public override void OnActionExecuting(ActionExecutingContext context)
+        {
+            if (!IsSAMLAuthentication)
+            {
+                context.Result = RedirectToAction("Index", "Login");
             }
         }
 
