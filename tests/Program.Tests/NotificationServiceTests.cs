@@ -32,6 +32,20 @@ namespace LODR.Tests
         }
 
         [Fact]
+        public void AggregatorStillQueuesTheReminderWhenAnotherUsersDepartmentIsMissing()
+        {
+            TestRepository.Reset();
+            SignInTests.AddUser("clerk", "HO001", questionId: "1");
+            XDocument users = XDocument.Load(SignInTests.UserFile);
+            users.Root.Elements("Row").Last().SetAttributeValue("DepartmentId", "0");
+            users.Save(SignInTests.UserFile);
+
+            new NotificationAggregator().FindAndProcessNewNotifications();
+
+            Assert.Equal("admin@example.test", Events().Single().Attribute("RecipientsEmailId").Value);
+        }
+
+        [Fact]
         public void AggregatorRaisesNothingForAReturnSubmittedForThatDate()
         {
             TestRepository.Reset();

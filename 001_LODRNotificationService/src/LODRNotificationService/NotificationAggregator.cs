@@ -108,6 +108,11 @@ namespace LODRNotificationService
                                 }
                                 else
                                 {
+                                    if (user.NotificationFrequency <= 0)
+                                    {
+                                        break;
+                                    }
+
                                     notificationDate = notificationDate.AddDays(user.NotificationFrequency);
                                 }
                             }
@@ -450,7 +455,11 @@ namespace LODRNotificationService
                             {
                                 if (!returnNotificationDetails.AssignedDeptList.Exists(d => d.Id.ToString() == xUser.Attribute("DepartmentId").Value))
                                 {
-                                    returnNotificationDetails.AssignedDeptList.Add(xDeptList.Find(d => d.Id.ToString() == xUser.Attribute("DepartmentId").Value));
+                                    var deptDetail = xDeptList.Find(d => d.Id.ToString() == xUser.Attribute("DepartmentId").Value);
+                                    if (deptDetail != null)
+                                    {
+                                        returnNotificationDetails.AssignedDeptList.Add(deptDetail);
+                                    }
                                 }
 
                                 var xUserNotificationUser = xUserNotificationList.Where(n => n.Attribute("UserId").Value == xUser.Attribute("UserId").Value).FirstOrDefault();
