@@ -1,4 +1,5 @@
 using Oracle.ManagedDataAccess.Client;
+using Oracle.ManagedDataAccess.Types;
 using System;
 using System.Data;
 
@@ -617,8 +618,8 @@ namespace CommonClass
 
                     OracleDataAdapter adapter = new OracleDataAdapter(cmd);
                     adapter.SelectCommand = cmd;
+                    adapter.Fill(dt, (OracleRefCursor)cmd.Parameters["ACM_EXCEPTION"].Value);
                     con.Close();
-                    adapter.Fill(dt);
                 }
 
             }

@@ -6,6 +6,7 @@ using System.Data.Common;
 using System.Globalization;
 using Npgsql;
 using Oracle.ManagedDataAccess.Client;
+using Oracle.ManagedDataAccess.Types;
 
 namespace Oracle.ManagedDataAccess.Client
 {
@@ -117,7 +118,8 @@ namespace Oracle.ManagedDataAccess.Client
     }
 
     /// <summary>DbDataAdapter over an OracleCommand: Fill(DataTable), Fill(DataSet), Fill(DataSet, name)
-    /// as DbDataAdapter does them (opening and closing a closed connection; one table per result).</summary>
+    /// as DbDataAdapter does them (opening and closing a closed connection; one table per result), and
+    /// Fill(DataTable, OracleRefCursor), which loads a ref cursor's rows without running the command.</summary>
     public sealed class OracleDataAdapter : DbDataAdapter
     {
         public OracleDataAdapter(OracleCommand selectCommand) => SelectCommand = selectCommand;
@@ -126,6 +128,12 @@ namespace Oracle.ManagedDataAccess.Client
         {
             get => (OracleCommand)base.SelectCommand;
             set => base.SelectCommand = value;
+        }
+
+        public int Fill(DataTable dataTable, OracleRefCursor refCursor)
+        {
+            dataTable.Load(refCursor.GetDataReader());
+            return dataTable.Rows.Count;
         }
     }
 }
