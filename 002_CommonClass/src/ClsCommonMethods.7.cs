@@ -158,7 +158,7 @@ namespace CommonClass
                         STATUS = cmd.Parameters["V_STATUS"].Value == DBNull.Value ? 0 : Convert.ToInt32(cmd.Parameters["V_STATUS"].Value);
                         OracleDataAdapter da = new OracleDataAdapter(cmd);
                         da.SelectCommand = cmd;
-                        da.Fill(dt);
+                        da.Fill(dt, (OracleRefCursor)cmd.Parameters["COL_SHEET"].Value);
                     }
                 }
             }
