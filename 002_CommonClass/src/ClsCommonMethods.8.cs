@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Oracle.ManagedDataAccess.Client;
+using Oracle.ManagedDataAccess.Types;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -36,15 +37,15 @@ namespace CommonClass
                         };
                         cmd.Parameters.Add(resultCursorParam);
 
-                        // ExecuteNonQuery runs the procedure once here, and Fill below executes
-                        // the same command again, so the update procedure runs twice per call.
+                        // ExecuteNonQuery runs the procedure once here, and Fill below reads the
+                        // returned cursor without executing the command again.
                         cmd.ExecuteNonQuery();
 
                         // The adapter reads the rows from the p_ResultCursor output ref cursor
                         // into dataTable.
                         using (OracleDataAdapter adapter = new OracleDataAdapter(cmd))
                         {
-                            adapter.Fill(dataTable);
+                            adapter.Fill(dataTable, (OracleRefCursor)resultCursorParam.Value);
                         }
                     }
                 }
