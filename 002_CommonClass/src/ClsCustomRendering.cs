@@ -752,6 +752,7 @@ td:first-child {
                         lstPubClContextRefObj.Add(propPubClContextRefObj);
                     }
                     Obj.PropPubContextRef = lstPubClContextRefObj;
+                    lstPubInstanceLoader.Add(Obj);
                     Console.WriteLine(i.ToString() + " -- " + DateTime.Now.ToString());
                 }
 
