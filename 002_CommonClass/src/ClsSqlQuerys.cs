@@ -697,17 +697,24 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
             cmd.CommandText = ParamStrQuery;
             cmd.Connection = objIDbConnection;  
             // The probe above leaves the connection closed, so it is reopened here for
-            // ExecuteScalar and closed afterwards. If ExecuteScalar throws, the close is skipped.
+            // ExecuteScalar and closed afterwards, also when ExecuteScalar throws.
             if (objIDbConnection.State == ConnectionState.Closed && objIDbConnection != null)
             {
                 objIDbConnection.Open();
             }
             // Returns the first column of the first row. It is null when there are no rows and
             // DBNull when that value is a database null.
-            object objReturn=cmd.ExecuteScalar();
-            if (objIDbConnection.State == ConnectionState.Open)
+            object objReturn;
+            try
             {
-                objIDbConnection.Close();
+                objReturn=cmd.ExecuteScalar();
+            }
+            finally
+            {
+                if (objIDbConnection.State == ConnectionState.Open)
+                {
+                    objIDbConnection.Close();
+                }
             }
             return objReturn;
         }
@@ -746,10 +753,17 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
             {
                 objIDbConnection.Open();
             }
-            object objReturn=cmd.ExecuteScalar();
-            if (objIDbConnection.State == ConnectionState.Open)
+            object objReturn;
+            try
             {
-                objIDbConnection.Close();
+                objReturn=cmd.ExecuteScalar();
+            }
+            finally
+            {
+                if (objIDbConnection.State == ConnectionState.Open)
+                {
+                    objIDbConnection.Close();
+                }
             }
             return objReturn;
         }
@@ -885,11 +899,12 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
                 }
                 throw new Exception(exp.Message.ToString() + exp.StackTrace.ToString());
             }
-
-            // This close is reached only on success. The failure path throws before it.
-            if (objIDbConnection.State == ConnectionState.Open)
+            finally
             {
-                objIDbConnection.Close();
+                if (objIDbConnection.State == ConnectionState.Open)
+                {
+                    objIDbConnection.Close();
+                }
             }
 
             return ints;
@@ -952,9 +967,12 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
                 }
                 throw new Exception(exp.Message.ToString() + exp.StackTrace.ToString());
             }
-            if (objIDbConnection.State == ConnectionState.Open)
+            finally
             {
-                objIDbConnection.Close();
+                if (objIDbConnection.State == ConnectionState.Open)
+                {
+                    objIDbConnection.Close();
+                }
             }
 
             return ints;
@@ -1488,9 +1506,10 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
             {
                 objIDbConnection.Open();
             }
-            // On an empty table MAX returns a database null. Convert.ToInt32 throws on DBNull
-            // rather than returning 0.
-            int intRetVal = Convert.ToInt32(cmd.ExecuteScalar());
+            // On an empty table MAX returns a database null, which is read as 0 so the first id
+            // is 1.
+            object objMax = cmd.ExecuteScalar();
+            int intRetVal = Convert.IsDBNull(objMax) ? 0 : Convert.ToInt32(objMax);
 
             if (objIDbConnection.State == ConnectionState.Open)
             {
