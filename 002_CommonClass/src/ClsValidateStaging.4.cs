@@ -32,10 +32,12 @@ namespace CommonClass
                 // The path is built by plain concatenation. RepositoryPath must therefore end with
                 // its own separator if one is needed before XmlDataBasePath.
                 XDocument ObjXDocMaster = XDocument.Load(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + Path.DirectorySeparatorChar + "MasterFile.xml");
-                // Every config row of this form is treated as a master-compare rule, whatever its
-                // ValType. So each row must carry all the attributes read below, or Value on a
-                // missing attribute throws.
-                foreach (XElement ObjXRMasterVal in ObjXDocValConfig.Descendants("Row").Where(q => q.Attribute("FormId").Value == FormId.ToString()))
+                // Config rows of this form that carry the master-compare attributes are treated as
+                // master-compare rules, whatever their ValType. Such rows must still carry the other
+                // attributes read below, or Value on a missing attribute throws.
+                foreach (XElement ObjXRMasterVal in ObjXDocValConfig.Descendants("Row").Where(q => q.Attribute("FormId").Value == FormId.ToString()
+                    && q.Attribute("CompareFieldName") != null && q.Attribute("DescdMaster") != null
+                    && q.Attribute("MasterField") != null && q.Attribute("MasterFieldCompare") != null))
                 {
                     sFieldName = ObjXRMasterVal.Attribute("FieldName").Value;
                     sCompareFldName = ObjXRMasterVal.Attribute("CompareFieldName").Value;
