@@ -246,10 +246,9 @@ namespace CommonClass
                     if (FieldName == "OfTEExposurethroughOverseasBranchesofIndianBanks")
                         foreach (var var in FieldNameD)
                         {
-                            // float.Parse uses the current culture and does not treat blanks as 0.
-                            // An empty exposure value therefore throws here, unlike in the decimal
-                            // checks above.
-                            float OfTEExposures = float.Parse(var.Attribute(FieldName).Value);
+                            // float.Parse uses the current culture. An empty exposure value counts
+                            // as 0, as in the decimal checks above.
+                            float OfTEExposures = float.Parse(string.IsNullOrEmpty(var.Attribute(FieldName).Value) ? "0" : var.Attribute(FieldName).Value);
                             // The flag must be exactly the lowercase string "true"; "True" or "1"
                             // does not trigger the check. Only an exposure that parses to exactly
                             // zero is flagged.
