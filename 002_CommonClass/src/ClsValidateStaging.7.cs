@@ -40,13 +40,10 @@ namespace CommonClass
                                              where lstPan.Contains(q.Attribute(OtherFieldName).Value) && q.Attribute(OtherFieldName).Value != ""
                                              select new
                                              {
-                                                 // The rows here are the OtherFieldPID rows, but the
-                                                 // reported value is read from FieldName. Those rows
-                                                 // must therefore carry both FieldName and
-                                                 // PrimaryField attributes, or .Value throws a
-                                                 // NullReferenceException.
-                                                 PanNo = q.Attribute(PrimaryField).Value,
-                                                 OtherFieldName = q.Attribute(FieldName).Value
+                                                 // The rows here are the OtherFieldPID rows, so the
+                                                 // reported value is read from OtherFieldName.
+                                                 PanNo = (string)q.Attribute(PrimaryField),
+                                                 OtherFieldName = q.Attribute(OtherFieldName).Value
                                              }).ToArray();
                         if (ReportedValue.Count() > 0)
                         {
@@ -241,15 +238,14 @@ namespace CommonClass
                     }
                     // The split test joins its three parts with OR. A value such as "2024-1-5"
                     // therefore passes because its first part has four digits, and then goes to
-                    // Convert.ToDateTime. If a value contains '-' but has fewer than three parts,
-                    // indexing [1] or [2] throws once the earlier parts fail their length check.
-                    // Any parse failure propagates out of the method.
+                    // the date parse. A missing part counts as a failed length check. A value
+                    // that does not parse as a date is not flagged.
                     var objError = ObjXDocStagging.Descendants("Row").Where(q => q.Attribute("PreLnkBaseId").Value == FieldPID)
                         .Where(x => x.Attribute(FieldName).Value.ToString().Trim() != "" && x.Attribute(FieldName).Value.ToString().Contains('-')
                         && (x.Attribute(FieldName).Value.ToString().Split('-')[0].Length == 4
-                        || x.Attribute(FieldName).Value.ToString().Split('-')[1].Length == 2
-                        || x.Attribute(FieldName).Value.ToString().Split('-')[2].Length == 2)
-                        && (Convert.ToDateTime(x.Attribute(FieldName).Value.ToString()) > PeriodEndedDate))
+                        || x.Attribute(FieldName).Value.ToString().Split('-').ElementAtOrDefault(1)?.Length == 2
+                        || x.Attribute(FieldName).Value.ToString().Split('-').ElementAtOrDefault(2)?.Length == 2)
+                        && FnIsDateAfter(x.Attribute(FieldName).Value.ToString(), PeriodEndedDate))
                         .Select(x => new { ReportedValue = x.Attribute(FieldName).Value, PanNo= x.Attribute(PrimaryField).Value }).ToArray();
                     if (objError.Count() > 0)
                     {
@@ -271,6 +267,11 @@ namespace CommonClass
             {
                 throw;
             }
+        }
+        private static bool FnIsDateAfter(string value, DateTime limit)
+        {
+            DateTime parsed;
+            return DateTime.TryParse(value, out parsed) && parsed > limit;
         }
         public void FnValidateSec4(ref XDocument ObjXDocStagging, ref XDocument ObjXDocValConfig, ref XDocument xmlRecordError, ref int iErrCount, string ErrorFile, int FormId)
         {
