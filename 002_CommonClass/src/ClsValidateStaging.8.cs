@@ -143,15 +143,15 @@ namespace CommonClass
                     PrimaryField = dr.Attribute("PrimaryField").Value;
 
 
-                    // The lookup list and the rows being checked both come from the OtherFieldPID
-                    // sheet. FieldName is compared against OtherFieldName values taken from that
-                    // same sheet.
+                    // The lookup list comes from the OtherFieldPID sheet and the rows being checked
+                    // come from the FieldPID sheet. FieldName is compared against OtherFieldName
+                    // values taken from the other sheet.
                     var lstPan = (from dr1 in DataTable1
                                   where dr1.Attribute("PreLnkBaseId").Value == OtherFieldPID
                                   select dr1).Select(s => s.Attribute(OtherFieldName).Value).ToList();
 
                     var lstSec4 = (from dr1 in DataTable1
-                                   where dr1.Attribute("PreLnkBaseId").Value == OtherFieldPID
+                                   where dr1.Attribute("PreLnkBaseId").Value == FieldPID
                                    select dr1).Where(x => !lstPan.Contains(x.Attribute(FieldName).Value) && x.Attribute(FieldName).Value != "")
                         .Select(x => new { ReportedValue = x.Attribute(PrimaryField).Value, PanNo = x.Attribute(FieldName).Value }).ToArray();
 
@@ -311,7 +311,7 @@ namespace CommonClass
 
                                 xmlRecordError.Root.Add(new XElement("Error",
                                                new XAttribute("ErrorNo", iErrCount.ToString()),
-                                               new XAttribute("Sheet", Enum.GetName(typeof(SheetDetail), System.Convert.ToInt32(FieldPID))),
+                                               new XAttribute("Sheet", Enum.GetName(typeof(SheetDetail), System.Convert.ToInt32(SheetDestID))),
                                                new XAttribute("ColumnName", sFld),
                                                new XAttribute("ReportedValue", dtval.ReportedValue),
                                                new XAttribute("ExpectedValue", ""),
