@@ -224,6 +224,8 @@ namespace CommonClass
                     DecimalReq = valRow.Attribute("Decimal").Value;
                     ErrorMsg = valRow.Attribute("ErrorMsg").Value;
                     SheetID = valRow.Attribute("SheetID").Value;
+                    FieldValue = 0;
+                    TotalFieldValue = 0;
                     // The total is looked up and the column summed only when at least one detail
                     // cell is non-empty.
                     if (stgRows.Where(dr => dr.Attribute("PreLnkBaseId").Value == FieldPID && dr.Attribute(FieldName).Value != "").Count() > 0)
