@@ -143,7 +143,8 @@ namespace CommonClass
 
                         foreach (string sField in SumField)
                         {
-                            sRegCap1 = ((Convert.ToDecimal(ObjXDocStagging.Descendants("Row").Where(dr => dr.Attribute("PreLnkBaseId").Value == SumFieldPID).Attributes().Where(dr => dr.Name == sField).FirstOrDefault().Value)) + sRegCap1);
+                            string sSumVal = ObjXDocStagging.Descendants("Row").Where(dr => dr.Attribute("PreLnkBaseId").Value == SumFieldPID).Attributes().Where(dr => dr.Name == sField).FirstOrDefault().Value;
+                            sRegCap1 = ((Convert.ToDecimal(sSumVal.Trim() == "" ? "0" : sSumVal)) + sRegCap1);
                         }
 
 
