@@ -159,7 +159,7 @@ namespace WelmeTro
                 case 7:
                     System.Text.RegularExpressions.Match oRegMatch3 = System.Text.RegularExpressions.Regex.Match(sValue,
                         @"^[0-9]+$",System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                    while(oRegMatch3.Success)
+                    while(!oRegMatch3.Success)
                     {
                         return false;
                     }
@@ -168,7 +168,7 @@ namespace WelmeTro
                 case 8:
                     System.Text.RegularExpressions.Match oRegMatch4 = System.Text.RegularExpressions.Regex.Match(sValue,
                         @"[A-Z]{5}[0-9]{4}[A-Z]{1}",System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                    while(oRegMatch4.Success)
+                    while(!oRegMatch4.Success)
                     {
                         return false;
                     }
