@@ -622,12 +622,12 @@ namespace WelmeTro
 		}		
 
 		/// <summary>
-		/// This appends the text, so rendering again with the same name adds to the existing file
-		/// rather than replacing it.
+		/// This writes the text, so rendering again with the same name replaces the existing file
+		/// rather than adding to it.
 		/// </summary>
 		public void excelRendering(string txtRenderDoc, string StrRenderFileName)
 		{
-			File.AppendAllText(StrRenderFileName, txtRenderDoc);
+			File.WriteAllText(StrRenderFileName, txtRenderDoc);
 		}
 
 		/// <summary>
@@ -642,7 +642,7 @@ namespace WelmeTro
 
             using (XmlReader reader = XmlReader.Create(filePath))
             {
-                while (reader.Read())
+                while (!reader.EOF)
                 {
                     if (reader.IsStartElement())
                     {
@@ -737,6 +737,14 @@ namespace WelmeTro
                                 contextChild.ContextRefList.Add(resultItem);
                             }
                         }
+                        else
+                        {
+                            reader.Read();
+                        }
+                    }
+                    else
+                    {
+                        reader.Read();
                     }
                 }
             }
