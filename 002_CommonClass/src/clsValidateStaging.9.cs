@@ -36,13 +36,12 @@ namespace CommonClass{
 
                 // This finds values that contain a dash but whose parts have the wrong width. For
                 // example, "24-01-05" fails because the year has 2 characters instead of 4. A
-                // value with fewer than two dashes, such as "2024-01", has no third part, so
-                // indexing it throws; the catch below wraps that exception with the sheet and
-                // field name.
+                // value with fewer than two dashes, such as "2024-01", is reported as well, as is
+                // a value that does not parse as a date, such as "2024-13-40".
                 var Records = ((from x in ObjXDocStagging.Descendants("Row")
                                 where x.Attribute("PreLnkBaseId").Value == FieldPID
                                 where ((x.Attribute(FieldName).Value.ToString().Trim() != "") && (x.Attribute(FieldName).Value.Contains('-')) 
-                                && ((x.Attribute(FieldName).Value.ToString().Split('-')[0].Length > 4) || (x.Attribute(FieldName).Value.ToString().Split('-')[0].Length < 4)
+                                && ((x.Attribute(FieldName).Value.ToString().Split('-').Length < 3) || !IsParsableStagingDate(x.Attribute(FieldName).Value) || (x.Attribute(FieldName).Value.ToString().Split('-')[0].Length > 4) || (x.Attribute(FieldName).Value.ToString().Split('-')[0].Length < 4)
                                 || (x.Attribute(FieldName).Value.ToString().Split('-')[1].Length > 2) || (x.Attribute(FieldName).Value.ToString().Split('-')[1].Length < 2)
                                 || (x.Attribute(FieldName).Value.ToString().Split('-')[2].Length > 2) || (x.Attribute(FieldName).Value.ToString().Split('-')[2].Length < 2) 
                                 ))
@@ -86,12 +85,12 @@ namespace CommonClass{
                 }
 
                 // Because && short-circuits, only values already shaped 4-2-2 reach
-                // Convert.ToDateTime. Convert.ToDateTime uses the current culture and throws on
-                // impossible dates such as "2024-13-40". DateTime.Now includes the time of day, so
+                // Convert.ToDateTime, and only if they parse in the current culture; impossible
+                // dates such as "2024-13-40" are reported by the first check. DateTime.Now includes the time of day, so
                 // today's date (midnight) is not flagged and "2099-01-01" is.
                 Records = ((from x in ObjXDocStagging.Descendants("Row")
                             where x.Attribute("PreLnkBaseId").Value == FieldPID
-                            where x.Attribute(FieldName).Value.ToString().Trim() != "" && x.Attribute(FieldName).Value.Contains('-') && x.Attribute(FieldName).Value.ToString().Split('-')[0].Length == 4 && x.Attribute(FieldName).Value.ToString().Split('-')[1].Length == 2 && x.Attribute(FieldName).Value.ToString().Split('-')[2].Length == 2 && x.Attribute(FieldName).Value.ToString().Split('-')[2].Length == 2 && Convert.ToDateTime(x.Attribute(FieldName).Value) > DateTime.Now
+                            where x.Attribute(FieldName).Value.ToString().Trim() != "" && x.Attribute(FieldName).Value.Contains('-') && x.Attribute(FieldName).Value.ToString().Split('-').Length >= 3 && x.Attribute(FieldName).Value.ToString().Split('-')[0].Length == 4 && x.Attribute(FieldName).Value.ToString().Split('-')[1].Length == 2 && x.Attribute(FieldName).Value.ToString().Split('-')[2].Length == 2 && x.Attribute(FieldName).Value.ToString().Split('-')[2].Length == 2 && IsParsableStagingDate(x.Attribute(FieldName).Value) && Convert.ToDateTime(x.Attribute(FieldName).Value) > DateTime.Now
                             select new { ReportedValue = x.Attribute(PrimaryField).Value, PanNo = x.Attribute(FieldName).Value }).ToArray());
 
                 if (Records.Count() > 0)
@@ -113,6 +112,11 @@ namespace CommonClass{
                 throw new SystemException("Sheet:-" + Enum.GetName(typeof(CommonClass.ClsValidateStaging.SheetDetail),
                                                       Convert.ToInt32(SheetID)) + "|" + FieldName + "|" + Ex.ToString(), Ex);
             }
+        }
+        private static bool IsParsableStagingDate(string value)
+        {
+            DateTime parsed;
+            return DateTime.TryParse(value, out parsed);
         }
         /// <summary>
         /// Flags every ValType 18 value whose length differs from the configured one. Blank values
@@ -257,7 +261,7 @@ namespace CommonClass{
                                         where x.Attribute("PreLnkBaseId").Value == FieldPID
                                         where (FieldValue.Contains(x.Attribute(CompareField).Value.ToString()) 
                                                && (x.Attribute(FieldName).Value.ToString().Trim() != "")
-                                               && (x.Attribute("SpecialMentionAccountsSMA").Value.ToString().Trim() != "NA"))
+                                               && ((x.Attribute("SpecialMentionAccountsSMA") != null ? x.Attribute("SpecialMentionAccountsSMA").Value.ToString().Trim() : x.Attribute("SPECIALMENTIONACCOUNTSSMA").Value.ToString().Trim()) != "NA"))
                                         select new { ReportedValue = x.Attribute(PrimaryField).Value, PanNo = x.Attribute(FieldName).Value, CompareFldVal = x.Attribute(CompareField).Value }).ToArray());
 
                         if (Records.Count() > 0)
