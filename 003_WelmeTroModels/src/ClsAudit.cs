@@ -95,7 +95,7 @@ namespace WelmeTro.Models
 
         /// <summary>
         /// Static, so every instance in the process shares it. Load and save each take it for their
-        /// own file access only.
+        /// own file access; inserting also holds it across its load and save.
         /// </summary>
         private static Mutex mutexAudit = new Mutex();
         public bool IsApproval { get; set; }
@@ -158,6 +158,7 @@ namespace WelmeTro.Models
         {
             try
             {
+                mutexAudit.WaitOne();
                 // A missing file is not an error on first use; the file is created with this entry
                 // as its first row.
                 if (!(System.IO.File.Exists(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath") + "XML_Audit.xml")))
@@ -205,6 +206,10 @@ namespace WelmeTro.Models
             catch (Exception ex)
             {
                 logger.Error(ex, "Error while inserting to audit log.");
+            }
+            finally
+            {
+                mutexAudit.ReleaseMutex();
             }
         }
 
