@@ -58,10 +58,10 @@ namespace WelmeTro.Models
             XDocument objxdoc = XDocument.Load(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath").ToString() + "XML_BankDetail.xml");
             XElement doc = objxdoc.Descendants("Row").First();
 
-            doc.Attribute("BankCode").Value = PropPubStrBankCode.ToString();
-            doc.Attribute("BankType").Value = PropPubStrBankType.ToString();
-            doc.Attribute("CRR").Value = PropPubStrCRR;
-            doc.Attribute("BankName").Value = PropPubStrBankName;
+            doc.Attribute("BankCode").Value = PropPubStrBankCode ?? string.Empty;
+            doc.Attribute("BankType").Value = PropPubStrBankType ?? string.Empty;
+            doc.Attribute("CRR").Value = PropPubStrCRR ?? string.Empty;
+            doc.Attribute("BankName").Value = PropPubStrBankName ?? string.Empty;
 
             // This write takes no lock, so concurrent updates overwrite each other in full.
             objxdoc.Save(Config.Get("RepositoryPath") + Config.Get("XmlDataBasePath").ToString() + "XML_BankDetail.xml");
