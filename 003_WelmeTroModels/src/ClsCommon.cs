@@ -153,7 +153,7 @@ namespace WelmeTro.Models
                 {
                     if (objDefArcin.ToLabel == StrName)
                     {
-                        IsScenario = objDefArcin.ContextElement.ToUpper() == "SCENARIO";
+                        IsScenario = objDefArcin.ContextElement != null && objDefArcin.ContextElement.ToUpper() == "SCENARIO";
                         continue;
                     }
                     if (objDefArcin.Children.Count > 0)
@@ -297,7 +297,7 @@ namespace WelmeTro.Models
                     ParamDateTime = ParamDateTime.AddDays(1);
                     break;
                 case (int)ContextDateType.FridayStart2MonthsBack:
-                    ParamDateTime = FunPriGetLastFortnightlyDateOfMonth(ParamDateTime.AddMonths(-1));
+                    ParamDateTime = GetLastFridayOfMonth(ParamDateTime.AddMonths(-2));
                     ParamDateTime = ParamDateTime.AddDays(1);
                     break;
                 default:
