@@ -573,8 +573,8 @@ namespace WelmeTro.Models
         }
 
         /// <summary>
-        /// Only April to September dates are handled. The id prefix uses the as-of date for both
-        /// start and end, and any context or fact whose id or contextRef starts with that prefix is
+        /// Only April to September dates are handled. The id prefix spans 1 October of the as-of
+        /// year to 31 March of the next year, and any context or fact whose id or contextRef starts with that prefix is
         /// removed, along with everything inside it.
         /// </summary>
         public void Remove2ndHalfYrlyElements(string fileName)
@@ -584,8 +584,8 @@ namespace WelmeTro.Models
             {
                 if (PropPubDTAsOfDate.Month > 3)
                 {
-                    DateTime startDate = new DateTime(PropPubDTAsOfDate.Year, PropPubDTAsOfDate.Month, PropPubDTAsOfDate.Day);
-                    DateTime endDate = new DateTime(PropPubDTAsOfDate.Year, PropPubDTAsOfDate.Month, PropPubDTAsOfDate.Day);
+                    DateTime startDate = new DateTime(PropPubDTAsOfDate.Year, 10, 1);
+                    DateTime endDate = new DateTime(PropPubDTAsOfDate.Year + 1, 3, 31);
                     string context2ndHalfYearly = "fromto_" + startDate.ToString("yyyyMMdd") + "_" + endDate.ToString("yyyyMMdd");
 
                     XDocument xDoc = XDocument.Load(fileName);
