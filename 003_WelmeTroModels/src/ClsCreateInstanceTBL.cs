@@ -448,7 +448,7 @@ namespace WelmeTro.Models
 
         /// <summary>
         /// Runs only when the as-of month is April to September. The key is a "fromto_" span that
-        /// starts and ends on the as-of date itself. Every context whose id starts with that key,
+        /// spans 1 October of the as-of year to 31 March of the next year. Every context whose id starts with that key,
         /// and every fact whose contextRef does, is removed, and the file is overwritten. A
         /// matching context with no id attribute throws.
         /// </summary>
@@ -456,8 +456,8 @@ namespace WelmeTro.Models
         {
             if (PropPubDTAsOfDate.Month < 10 && PropPubDTAsOfDate.Month > 3)
             {
-                DateTime r1 = new DateTime(PropPubDTAsOfDate.Year, PropPubDTAsOfDate.Month, PropPubDTAsOfDate.Day);
-                DateTime r2 = new DateTime(PropPubDTAsOfDate.Year, PropPubDTAsOfDate.Month, PropPubDTAsOfDate.Day);
+                DateTime r1 = new DateTime(PropPubDTAsOfDate.Year, 10, 1);
+                DateTime r2 = new DateTime(PropPubDTAsOfDate.Year + 1, 3, 31);
                 string strconx = "fromto_" + r1.ToString("yyyyMMdd") + "_" + r2.ToString("yyyyMMdd");
                 // Contexts are removed before the facts that refer to them, and both passes use
                 // the same prefix.
