@@ -347,7 +347,7 @@ namespace WelmeTro.Models
             extData.Element("Document").Add(new XElement("Row", new XAttribute("QueryId", maxId(ParamExtrMod.PropPubIntReturnId)), new XAttribute("QueryName", ParamExtrMod.PropPubStrQueryName),
                 new XAttribute("FormId", ParamExtrMod.PropPubIntReturnId), new XAttribute("TemplateId", ParamExtrMod.PropPubIntTemplateId), new XAttribute("ProviderId", ParamExtrMod.PropPubStrSourceProviderId),
                 new XAttribute("RptDtClmnName", ParamExtrMod.PropPubStrRptDtClmnName != null ? ParamExtrMod.PropPubStrRptDtClmnName : string.Empty), new XElement("SelectQuery", ParamExtrMod.PropPubStrQuery), new XAttribute("MappedFields", ParamExtrMod.PropPubStrMappedFields),
-                new XAttribute("MappedGroups", ParamExtrMod.PropPubStrMappedGroups),
+                new XAttribute("MappedGroups", ParamExtrMod.PropPubStrMappedGroups != null ? ParamExtrMod.PropPubStrMappedGroups : string.Empty),
                 new XAttribute("DTM", DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss")), new XAttribute("IsActive", ParamExtrMod.PropPubBoolIsActive.ToString()),
                 new XAttribute("CodeStartIndex", ParamExtrMod.PropPubStrCodeStartIndex != null ? ParamExtrMod.PropPubStrCodeStartIndex : string.Empty),
                 new XAttribute("IsAutoCode", ParamExtrMod.PropPubBoolIsAutoCode.ToString())));
