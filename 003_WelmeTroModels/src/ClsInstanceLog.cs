@@ -86,8 +86,8 @@ namespace WelmeTro.Models
         public string CIMSUploadDt { get; set; }
 
         /// <summary>
-        /// Writes a new log file holding a single Row for this instance. The Row has no Params
-        /// child, and the Select overloads read Params on every row.
+        /// Writes a new log file holding a single Row for this instance. The Row carries an empty
+        /// Params child, which the Select overloads read on every row.
         /// </summary>
         private void Create()
         {
@@ -105,7 +105,7 @@ namespace WelmeTro.Models
                                                            new XAttribute("UserId", UserId), new XAttribute("InstanceDocPath", InstanceDocPath),
                                                            new XAttribute("EncryptDocPath", EncryptedDocPath), new XAttribute("ErrorDocPath", ErrorDocPath),
                                                            new XAttribute("RenderedExcelDocPath", RenderedExcelDocPath), new XAttribute("IsExtract", PropPubBoolIsExtract), new XAttribute("IsInstance", PropPubBoolIsInstance),new XAttribute("IsCims", PropPubBoolIsCims),
-                                                           new XAttribute("BTPath", string.Empty))));
+                                                           new XAttribute("BTPath", string.Empty), new XElement("Params"))));
 
             FunPriSaveInstanceLogXml(XDoc);
         }
@@ -132,6 +132,7 @@ namespace WelmeTro.Models
             try
             {
                 XDocument XDoc = null;
+                bool boolDuplicate;
 
                 do
                 {
@@ -175,7 +176,14 @@ namespace WelmeTro.Models
                                                            new XAttribute("IsExtract", PropPubBoolIsExtract), new XAttribute("IsInstance", PropPubBoolIsInstance), new XAttribute("IsCims", PropPubBoolIsCims),new XAttribute("BTPath", string.Empty),
                                                            XEleParams));
                     }
-                } while (XDoc.Descendants("Row").Count(e => int.Parse(e.Attribute("FormId").Value) == this.FormId && e.Attribute("DTC").Value == DTC.ToString("dd-MMM-yyyy hh:mm:ss tt")) > 1);
+                    // A row of this form with the same DTC is already logged: the next pass reloads
+                    // the file and adds this row a second later.
+                    boolDuplicate = XDoc.Descendants("Row").Count(e => int.Parse(e.Attribute("FormId").Value) == this.FormId && e.Attribute("DTC").Value == DTC.ToString("dd-MMM-yyyy hh:mm:ss tt")) > 1;
+                    if (boolDuplicate)
+                    {
+                        DTC = DTC.AddSeconds(1);
+                    }
+                } while (boolDuplicate);
 
                 // The result of the save is returned. Any exception, such as a null UserId or a
                 // malformed row, is logged and reported as false.
@@ -699,8 +707,8 @@ namespace WelmeTro.Models
 
 
         /// <summary>
-        /// Reads EncryptDocPath and RenderedExcelDocPath. These names come from the main log's
-        /// schema, not the "RenderedDocPath" name this file's writers use.
+        /// Reads the rendered path from "RenderedDocPath", the name this file's writers use.
+        /// EncryptDocPath is not written to these rows, so it reads as empty when absent.
         /// </summary>
         public IEnumerable<ClsInstanceLog> SelectNonXBRL(string loginId)
         {
@@ -715,9 +723,9 @@ namespace WelmeTro.Models
                                                            Status = int.Parse(Inst.Attribute("Status").Value),
                                                            UserId = Inst.Attribute("UserId").Value,
                                                            InstanceDocPath = Inst.Attribute("InstanceDocPath").Value,
-                                                           EncryptedDocPath = Inst.Attribute("EncryptDocPath").Value,
+                                                           EncryptedDocPath = Inst.Attribute("EncryptDocPath") != null ? Inst.Attribute("EncryptDocPath").Value : string.Empty,
                                                            ErrorDocPath = Inst.Attribute("ErrorDocPath").Value,
-                                                           RenderedExcelDocPath = Inst.Attribute("RenderedExcelDocPath").Value,
+                                                           RenderedExcelDocPath = Inst.Attribute("RenderedDocPath").Value,
                                                            PropPubBoolIsExtract = bool.Parse(Inst.Attribute("IsExtract").Value),
                                                            PropPubBoolIsInstance = bool.Parse(Inst.Attribute("IsInstance").Value),
                                                            PropPubBoolIsCims = Inst.Attribute("IsCims") != null ? bool.Parse(Inst.Attribute("IsCims").Value) : false,

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Mvc.Testing;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using WelmeTro.Models;
 using Xunit;
 using static LODR.Tests.DatabaseTests;
 using static LODR.Tests.MasterTests;
@@ -129,6 +130,17 @@ namespace LODR.Tests
                 new FormUrlEncodedContent(new Dictionary<string, string> { ["DDLFormId"] = "1", ["ParamDTRptDate"] = "31-Mar-2031" }))).Content.ReadAsStringAsync();
 
             Assert.Equal("[false,2]", reply);
+        }
+
+        [Fact]
+        public void GenerationLoggedInTheSameSecondAsAnotherTakesTheNextSecond()
+        {
+            ClsInstanceLog Run() => new ClsInstanceLog { FormId = 1, ReportingDate = DateTime.Parse(Reported), DTC = new DateTime(2031, 4, 1, 10, 0, 0), UserId = "admin", InsCompare = string.Empty };
+            ClsInstanceLog first = Run(), second = Run();
+
+            Assert.True(Task.Run(() => first.Insert() && second.Insert()).Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(first.DTC.AddSeconds(1), second.DTC);
+            Assert.Equal(2, new ClsInstanceLog().Select().Count(r => r.ReportingDate == DateTime.Parse(Reported)));
         }
 
         private async Task<string> GeneralInfo(HttpClient client) =>
