@@ -74,7 +74,7 @@ namespace WelmeTro.Models
                         // Facts are grouped by local name, contextRef and unitRef only, so two
                         // facts that differ in decimals or value still count as duplicates of each
                         // other.
-                        var groups = AllElements.Select(a => new { Prefix = a.GetPrefixOfNamespace(a.Name.Namespace), NS = a.GetNamespaceOfPrefix(a.GetPrefixOfNamespace(a.Name.Namespace)), PriEle = a.Name.LocalName, CRef = a.Attribute("contextRef").Value, URef = (a.Attribute("unitRef") != null) ? a.Attribute("unitRef").Value : string.Empty, Decimals = (a.Attribute("decimals") != null) ? a.Attribute("decimals").Value : string.Empty, Val = a.Value, Id = (a.Attribute("id") != null) ? a.Attribute("id").Value : string.Empty }).GroupBy(a => new { a.PriEle, a.CRef, a.URef });
+                        var groups = AllElements.Select(a => new { Prefix = a.GetPrefixOfNamespace(a.Name.Namespace), NS = a.Name.Namespace, PriEle = a.Name.LocalName, CRef = a.Attribute("contextRef").Value, URef = (a.Attribute("unitRef") != null) ? a.Attribute("unitRef").Value : string.Empty, Decimals = (a.Attribute("decimals") != null) ? a.Attribute("decimals").Value : string.Empty, Val = a.Value, Id = (a.Attribute("id") != null) ? a.Attribute("id").Value : string.Empty }).GroupBy(a => new { a.PriEle, a.CRef, a.URef });
 
                         List<XElement> LstHavingId = new List<XElement>();
 
@@ -205,12 +205,12 @@ namespace WelmeTro.Models
                                     LstRemoveFNLink.Add(ele);
                                 }
 
-                                if (ele.Attributes().Where(x => x.Name.LocalName == "label" && LstStrFootNoteForRemove.Contains(x.Value.Remove(0, 9))).Count() > 0)
+                                else if (ele.Attributes().Where(x => x.Name.LocalName == "label" && LstStrFootNoteForRemove.Contains(x.Value.Remove(0, 9))).Count() > 0)
                                 {
                                     LstRemoveFNLink.Add(ele);
                                 }
 
-                                if (ele.Attributes().Where(x => x.Name.LocalName == "to" && LstStrFootNoteForRemove.Contains(x.Value.Remove(0, 9))).Count() > 0)
+                                else if (ele.Attributes().Where(x => x.Name.LocalName == "to" && LstStrFootNoteForRemove.Contains(x.Value.Remove(0, 9))).Count() > 0)
                                 {
                                     LstRemoveFNLink.Add(ele);
                                 }
