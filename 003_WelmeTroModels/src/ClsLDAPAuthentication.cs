@@ -38,7 +38,7 @@ namespace WelmeTro.Models
                         ds.PropertiesToLoad.Add("samaccountname");
                         ds.PropertiesToLoad.Add("cn");
                         ds.PropertiesToLoad.Add("userAccountControl");
-                        string str = "(&(objectClass=user)(objectCategory=person)(|(samaccountname={0}*)))";
+                        string str = "(&(objectClass=user)(objectCategory=person)(|(samaccountname={0})))";
 
                         ds.Filter = string.Format(str, EscapeLdapFilterValue(samaccountname));
 
@@ -91,7 +91,7 @@ namespace WelmeTro.Models
                         ds.PropertiesToLoad.Add("cn");
                         ds.PropertiesToLoad.Add("userAccountControl");
                         ds.PropertiesToLoad.Add("departmentnumber");
-                        string str = "(&(objectClass=user)(objectCategory=person)(|(samaccountname={0}*)))";
+                        string str = "(&(objectClass=user)(objectCategory=person)(|(samaccountname={0})))";
 
                         ds.Filter = string.Format(str, EscapeLdapFilterValue(samaccountname));
 
@@ -152,7 +152,7 @@ namespace WelmeTro.Models
                         ds.PropertiesToLoad.Add("cn");
                         ds.PropertiesToLoad.Add("userAccountControl");
                         ds.PropertiesToLoad.Add("departmentnumber");
-                        string str = "(&(objectClass=user)(objectCategory=person)(|(samaccountname={0}*)))";
+                        string str = "(&(objectClass=user)(objectCategory=person)(|(samaccountname={0})))";
 
                         ds.Filter = string.Format(str, EscapeLdapFilterValue(samaccountname));
 
@@ -364,7 +364,7 @@ namespace WelmeTro.Models
                         ds.PropertiesToLoad.Add("samaccountname");
                         ds.PropertiesToLoad.Add("cn");
                         ds.PropertiesToLoad.Add("userAccountControl");
-                        string str = "(&(objectClass=user)(objectCategory=person)(|(samaccountname={0}*)))";
+                        string str = "(&(objectClass=user)(objectCategory=person)(|(samaccountname={0})))";
 
                         ds.Filter = string.Format(str, EscapeLdapFilterValue(samaccountname));
                         if (ds.FindOne() != null)
@@ -463,6 +463,8 @@ namespace WelmeTro.Models
 
             try
             {
+                if (string.IsNullOrEmpty(pwd))
+                    return false;
                 entry = new DirectoryEntry(ldapServer, usr, pwd);
                 DirectorySearcher ds = new DirectorySearcher(entry);
                 SearchResult result = null;
@@ -512,7 +514,7 @@ namespace WelmeTro.Models
                     SearchScope = SearchScope.Subtree,
                     PropertiesToLoad = { "samaccountname", "cn", "userAccountControl" }
                 };
-                string adPath = @"(&(objectClass=user)(objectCategory=person)(|(samaccountname={0}*)))";
+                string adPath = @"(&(objectClass=user)(objectCategory=person)(|(samaccountname={0})))";
 
                 ds.Filter = string.Format(adPath, EscapeLdapFilterValue(userName));
                 if (ds.FindOne() != null)
