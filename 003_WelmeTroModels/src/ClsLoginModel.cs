@@ -55,7 +55,7 @@ namespace WelmeTro.Models
                     intFailedLoginCount++;
                     foreach (XElement el in elements)
                     {
-                        el.Attribute("FailedLoginCount").Value = intFailedLoginCount.ToString();
+                        el.SetAttributeValue("FailedLoginCount", intFailedLoginCount.ToString());
                         el.SetAttributeValue("LastFailedLoginDT", System.DateTime.Now.ToString("dd-MMM-yyyy hh:mm:ss tt"));
                         isValidUser = true;
                     }
@@ -116,7 +116,7 @@ namespace WelmeTro.Models
                 IEnumerable<XElement> elements = loginDoc.Descendants("Row").Where(el => (string)el.Attribute("UserId") == UserId);
                 foreach (XElement el in elements)
                 {
-                    el.Attribute("FailedLoginCount").Value = "0";
+                    el.SetAttributeValue("FailedLoginCount", "0");
                 }
                 ParallalOperations.SaveXDocument(loginDoc, userConfigFileName);
             }
