@@ -101,8 +101,8 @@ namespace WelmeTro.Models
         {
             var UserData = new ClsUserModel().FunPubSelectUserByLoginId(ParamLoginId);
             int UserRoleId = UserData.PropPubIntRoleId;
-            // This is a left join: every option is kept even when the role has no access row for
-            // it, and gets a default row with the same OptionId. If the role has two access rows
+            // This is a left join: an option the role has no access row for gets a default row
+            // with the same OptionId and no rights, which the filter drops. If the role has two access rows
             // for one option, that option comes out twice.
             var temp = from vOption in new ClsOptionsModel().FunPubSelectAllOptions()
                        join vRoleAccess in new ClsRoleAccess().FunPubSelectRoleAccess(UserRoleId)
@@ -117,20 +117,23 @@ namespace WelmeTro.Models
                                PropPubIntHasNew = false,
                                PropPubIntHasView = false
                            })
-                       where (vOption.CanNew || vOption.CanEdit || vOption.CanView || vOption.CanApprove)
+                       where ((vOption.CanNew && vRoleAccess.PropPubIntHasNew)
+                           || (vOption.CanEdit && vRoleAccess.PropPubIntHasEdit)
+                           || (vOption.CanView && vRoleAccess.PropPubIntHasView)
+                           || (vOption.CanApprove && vRoleAccess.PropPubIntHasApprove))
                        && vOption.IsMenu == true
                        select new ClsOptionsModel
                        {
                            // The default access row copies vOption.OptionId, so this value always
-                           // equals the option's own id. The action flags below come from the
-                           // option, not from the access row.
+                           // equals the option's own id. The new, edit, view and approve flags below need
+                           // both the option and the access row to allow them.
                            OptionId = vRoleAccess.PropPubStrOptionId,
                            OptionName = vOption.OptionName,
                            ParentOptionId = vOption.ParentOptionId,
-                           CanNew = vOption.CanNew,
-                           CanEdit = vOption.CanEdit,
-                           CanView = vOption.CanView,
-                           CanApprove = vOption.CanApprove,
+                           CanNew = vOption.CanNew && vRoleAccess.PropPubIntHasNew,
+                           CanEdit = vOption.CanEdit && vRoleAccess.PropPubIntHasEdit,
+                           CanView = vOption.CanView && vRoleAccess.PropPubIntHasView,
+                           CanApprove = vOption.CanApprove && vRoleAccess.PropPubIntHasApprove,
                            IsMenu = vOption.IsMenu,
                            Rank = vOption.Rank
                        };
