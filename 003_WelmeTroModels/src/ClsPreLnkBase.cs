@@ -127,6 +127,7 @@ namespace WelmeTro.Models
             objNewXEle.Add(objXDimDom);
             // The new layout starts with an empty CustEles. Custom elements stay with the original
             // and are not carried over.
+            objNewXEle.Elements("CustEles").Remove();
             objNewXEle.Add(new XElement("CustEles"));
             string strPrelinkBaseId = (objXDocPreLnkBases.Root.Elements().Count()).ToString();
             objNewXEle.SetAttributeValue("Id", objXDocPreLnkBases.Root.Elements().Count());
