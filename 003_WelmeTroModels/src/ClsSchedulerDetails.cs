@@ -113,7 +113,7 @@ namespace WelmeTro.Models
 											   new XAttribute("EmailIds", EmailIds),
 											   new XAttribute("RepeatStatus", IsRepeat),
 											   new XAttribute("ActiveStatus", IsActive),
-											   new XAttribute("AuditDataFilterValue", AuditDataFilterValue),
+											   new XAttribute("AuditDataFilterValue", AuditDataFilterValue ?? ""),
 											   new XAttribute("ProcessingStatus", "0")
 											   )));
 			FunPriSaveSchedulerXml(xDoc);
@@ -153,7 +153,7 @@ namespace WelmeTro.Models
 											   new XAttribute("EmailIds", EmailIds),
 											   new XAttribute("RepeatStatus", IsRepeat),
 											   new XAttribute("ActiveStatus", IsActive),
-											   new XAttribute("AuditDataFilterValue", AuditDataFilterValue),
+											   new XAttribute("AuditDataFilterValue", AuditDataFilterValue ?? ""),
 											   new XAttribute("ProcessingStatus", "0")
 											   ));
 				}
