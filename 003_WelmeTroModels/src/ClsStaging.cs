@@ -118,9 +118,8 @@ namespace WelmeTro.Models
 
 
         /// <summary>
-        /// Columns come from the attributes of the first matching row only. A later row with an
-        /// attribute the first lacks throws when its cell is set. A missing file or no match gives
-        /// an empty table with no columns.
+        /// Columns come from the attributes of every matching row, in order of first appearance.
+        /// A missing file or no match gives an empty table with no columns.
         /// </summary>
         public DataTable FunPubSelectStagClmnByPreLnkBaseId(int ParamIntReturnId, int ParamStrPreLnkBaseId)
         {
@@ -130,10 +129,10 @@ namespace WelmeTro.Models
             {
                 var XDocPreLnkBases = XDoc.Descendants("Row").Where(b => b.Attribute("PreLnkBaseId").Value == ParamStrPreLnkBaseId.ToString());
 
-                // Count and First each re-run the filter over the document.
+                // Count and the column pass each re-run the filter over the document.
                 if (XDocPreLnkBases.Count() > 0)
                 {
-                    foreach (var XAttr in XDocPreLnkBases.First().Attributes())
+                    foreach (var XAttr in XDocPreLnkBases.SelectMany(r => r.Attributes()).Where(x => !Structure.Columns.Contains(x.Name.LocalName)))
                     {
                         Structure.Columns.Add(XAttr.Name.LocalName);
                     }
@@ -169,7 +168,7 @@ namespace WelmeTro.Models
             // table without columns.
             if (XDocPreLnkBase != null && XDocPreLnkBase.Count() > 0)
             {
-                foreach (var XAttr in XDocPreLnkBase.First().Attributes())
+                foreach (var XAttr in XDocPreLnkBase.SelectMany(r => r.Attributes()).Where(x => !Structure.Columns.Contains(x.Name.LocalName)))
                 {
                     Structure.Columns.Add(XAttr.Name.LocalName);
                 }
