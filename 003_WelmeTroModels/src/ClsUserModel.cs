@@ -156,6 +156,7 @@ namespace WelmeTro.Models
                             new XAttribute("Name", PropPubStrName),
                             new XAttribute("EmailId", PropPubStrEmail),
                             new XAttribute("RoleId", PropPubIntRoleId),
+                            new XAttribute("DepartmentId", 0),
                             new XAttribute("LoginId", PropPubStrLoginId),
                             new XAttribute("Password", EncryptDecrypt.Encrypt(PropPubStrPassword, "<ENCRYPTION_KEY>")),
                             new XAttribute("SecondPassword",
@@ -176,7 +177,10 @@ namespace WelmeTro.Models
                             new XAttribute("Answer", PropPubStrAnswer == null ? "" : PropPubStrAnswer),
                             new XAttribute("CategoryId", PropPubIntCategoryId),
                             new XAttribute("FailedLoginCount", PropPubIntFailedLoginCount),
-                            new XAttribute("SubsidiaryID", PubStrSubcidiaryId))));
+                            new XAttribute("SubsidiaryID", PubStrSubcidiaryId ??
+                                (RequestedSelected != null && RequestedSelected.Length > 0
+                                    ? RequestedSelected[0].Replace(',', '|')
+                                    : string.Empty)))));
             ParallalOperations.SaveXDocument(xmltoCreate, userConfigFileName);
         }
 
@@ -237,14 +241,14 @@ namespace WelmeTro.Models
 
         public bool FunPubVoidInsertUser()
         {
-            if (!Exists(userConfigFileName))
-            {
-                FunPubVoidCreateUser();
-                return true;
-            }
-
             try
             {
+                if (!Exists(userConfigFileName))
+                {
+                    FunPubVoidCreateUser();
+                    return true;
+                }
+
                 var xmlInsert = ParallalOperations.GetXDocument(userConfigFileName);
                 var request = RequestedSelected[0].Replace(',', '|');
 
@@ -329,7 +333,7 @@ namespace WelmeTro.Models
                 {
                     xUser.SetAttributeValue("Name", PropPubStrName);
                     xUser.SetAttributeValue("EmailId", PropPubStrEmail);
-                    xUser.SetAttributeValue("RoleId", 105);
+                    xUser.SetAttributeValue("RoleId", PropPubIntRoleId);
 
                     var requestArray = request.Split('|');
 
