@@ -109,11 +109,12 @@ namespace WelmeTro.Models
                 // contains a space would be split into separate arguments.
                 myProcess.StartInfo = new ProcessStartInfo(strMultiThreadExePath, instancePath + " " + strCommand + " " + strConfFilePath);
                 myProcess.StartInfo.UseShellExecute = false;
-                // Standard output is redirected but never read.
+                // Standard output is redirected and drained asynchronously so the pipe never fills.
                 myProcess.StartInfo.RedirectStandardOutput = true;
                 myProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 myProcess.StartInfo.CreateNoWindow = true;
                 myProcess.Start();
+                myProcess.BeginOutputReadLine();
                 // The timeout defaults to 10 minutes, and that default stays in place when the
                 // config value is missing or not a number.
                 int iValidatorTimeOutMinutes = 10;
@@ -124,18 +125,21 @@ namespace WelmeTro.Models
                 catch { }
                 // The wait is given in milliseconds, so 10 minutes becomes 10 * 60 * 1000 = 600000
                 // ms.
-                myProcess.WaitForExit((iValidatorTimeOutMinutes * 60) * 1000);
+                bool boolExited = myProcess.WaitForExit((iValidatorTimeOutMinutes * 60) * 1000);
                 try
                 {
                     // The process may end between the check and Kill, which then throws. The empty
-                    // catch ignores this, and the reports are parsed even after a timeout.
+                    // catch ignores this.
                     if (!myProcess.HasExited)
                         myProcess.Kill();
                 }
                 catch { }
 
-                // This reads whatever reports exist once the wait ends, so a killed run may give a
-                // partial report or none at all.
+                // A run that timed out or left no report is not treated as a passing result.
+                if (!boolExited || !File.Exists(strErrorFilePath))
+                    throw new Exception("The validator did not complete or did not produce a report.");
+
+                // This reads the reports once the validator has finished.
                 return FunPubErrorToHTML(instancePath, strErrorFilePath, strFormulaErrorFilePath, ObjReturn.PropPubIntId.ToString(), ObjReturn.PropPubBoolIsSchCalcValidation, ObjReturn.PropPubBoolIsFormulaValidation);
             }
             catch (Exception ex)
