@@ -92,6 +92,10 @@ namespace WelmeTro.Models
                     // with a name already present leaves a second entry of that name.
                     using (var zipFile = ZipFile.Open(validationInputS3Path, ZipArchiveMode.Update))
                     {
+                        foreach (var oldEntry in zipFile.Entries.Where(e => e.FullName == fileName).ToList())
+                        {
+                            oldEntry.Delete();
+                        }
                         zipFile.CreateEntryFromFile(instancePath, fileName);
                     }
                 }
@@ -172,7 +176,11 @@ namespace WelmeTro.Models
 
             string bushchatOutZipdir = bushchatOutZip.Replace(".zip", string.Empty);
             // Extraction fails if files with the same names already exist in the target folder, so
-            // a second run on the same output throws.
+            // any earlier output folder is removed first.
+            if (Directory.Exists(bushchatOutZipdir))
+            {
+                Directory.Delete(bushchatOutZipdir, true);
+            }
             ZipFile.ExtractToDirectory(bushchatOutZip, bushchatOutZipdir);
 
             List<string> lstErrorFiles = new List<string>();
@@ -379,6 +387,10 @@ namespace WelmeTro.Models
         {
 
             string bushchatOutZipdir = bushchatOutZip.Replace(".zip", string.Empty);
+            if (Directory.Exists(bushchatOutZipdir))
+            {
+                Directory.Delete(bushchatOutZipdir, true);
+            }
             ZipFile.ExtractToDirectory(bushchatOutZip, bushchatOutZipdir);
 
 
