@@ -51,8 +51,15 @@ namespace CommonClass
                 logger.Debug("Waiting to aquire lock to load xml file {fname}", xmlFileName);
                 // Waits without a timeout. If another holder never releases, this call blocks
                 // forever. If the holder's process died, WaitOne throws AbandonedMutexException,
-                // which this method does not catch.
-                mutex.WaitOne();
+                // and this thread still owns the mutex.
+                try
+                {
+                    mutex.WaitOne();
+                }
+                catch (AbandonedMutexException ex)
+                {
+                    logger.Warning(ex, "Received AbandonedMutexException while aquiring mutex.");
+                }
 
                 try
                 {
@@ -94,7 +101,14 @@ namespace CommonClass
             using (System.Threading.Mutex mutex = new System.Threading.Mutex(false, mutextId))
             {
                 logger.Debug("Waiting to aquire lock to save xml file {fname}", xmlFileName);
-                mutex.WaitOne();
+                try
+                {
+                    mutex.WaitOne();
+                }
+                catch (AbandonedMutexException ex)
+                {
+                    logger.Warning(ex, "Received AbandonedMutexException while aquiring mutex.");
+                }
 
                 try
                 {
