@@ -204,7 +204,7 @@ namespace WelmeTro.Models
                         // dimension's domain taken from the dimension-domain arc, not against the
                         // dimension itself. Unlike the dimension pass, line breaks are not removed
                         // here.
-                        if ((item1.Attributes().First(a => a.Name.LocalName == "from").Value.Contains('_') ? item1.Attributes().First(a => a.Name.LocalName == "from").Value.Split('_')[2] : item1.Attributes().First(a => a.Name.LocalName == "from").Value) == StrDimText)
+                        if ((item1.Attributes().First(a => a.Name.LocalName == "from").Value.Contains('_') ? item1.Attributes().First(a => a.Name.LocalName == "from").Value.Split('_').ElementAtOrDefault(2) : item1.Attributes().First(a => a.Name.LocalName == "from").Value) == StrDimText)
                         {
                             string StrDom = item1.Attributes().First(a => a.Name.LocalName == "to").Value.Contains('_') ? item1.Attributes().First(a => a.Name.LocalName == "to").Value.Split('_')[2] : item1.Attributes().First(a => a.Name.LocalName == "to").Value;
                             // The same domain can appear in several definition files, so only the
