@@ -119,6 +119,16 @@ namespace LODR.Tests
         }
 
         [Fact]
+        public async Task AcmDataOfAllUsersGivesASubsidiaryUserOnlyTheirOwnRows()
+        {
+            AddUser("clerk", A, questionId: "1");
+            HttpClient clerk = await SignedIn(_factory, "clerk");
+
+            Assert.Empty(Mine(await Post(clerk, "/ACMData/LoadACMDataDetailsList", ("entityCode", A), ("excelUpload", "false"), ("reportingDate", Reported), ("userid", "All")), "dataresult", "ENTITY_CODE_1"));
+            Assert.Empty(await clerk.GetByteArrayAsync($"/ACMData/ExportToExcelRelatedParty?reportingDate={Reported}&UserId=All"));
+        }
+
+        [Fact]
         public async Task AcmDataRowsAreRejectedWithAReasonAndDeletedByTheirSerialNumber()
         {
             HttpClient client = await SignedIn(_factory);

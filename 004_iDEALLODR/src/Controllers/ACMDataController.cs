@@ -131,6 +131,10 @@ namespace iDEAL_LODR.Controllers
         {
             try
             {
+                if (Config.Get("HOId") != HttpContext.Session.GetString("SubType"))
+                {
+                    userid = HttpContext.Session.GetString("LoginId");
+                }
                 DataTable objdt = ClsCommonMethods.FetchACMListUsingEntityCode(entityCode, reportingDate,userid);
                 var reportDate = reportingDate.ToString("dd-MMM-yyyy");
                 if (excelUpload)
@@ -191,6 +195,10 @@ namespace iDEAL_LODR.Controllers
             byte[] fileBytes = Array.Empty<byte>();
             try
             {
+                if (Config.Get("HOId") != HttpContext.Session.GetString("SubType"))
+                {
+                    UserId = HttpContext.Session.GetString("LoginId");
+                }
                 DataTable FinalOutputValue = ClsCommonMethods.FetchACMListUsingReportingDate(reportingDate,UserId);
                 if (FinalOutputValue.Rows.Count > 0)
                 {
@@ -199,7 +207,8 @@ namespace iDEAL_LODR.Controllers
 
 
                     string templatePath = Config.Get("RepositoryPath") + Config.Get("TemplatePath");
-                    string inputFilePath = Path.Combine(templatePath, "ACMDataContent.xlsx");
+                    string inputFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".xlsx");
+                    System.IO.File.Copy(Path.Combine(templatePath, "ACMDataContent.xlsx"), inputFilePath);
                     var InputFilePath = new FileInfo(inputFilePath);
 
                     var FinalOutputValue1 = finalOutputValue.Select(x => new { x.SR_NO, x.COMPANY_1_NAME, x.ENTITY_CODE_1, x.COMPANY_2_NAME,x.ENTITY_CODE_2,
@@ -234,6 +243,7 @@ namespace iDEAL_LODR.Controllers
                         objWorksheet.DeleteRow(8, rowscount);
                         objExcelpackage.Save();
                     }
+                    System.IO.File.Delete(inputFilePath);
                 }
 
         
@@ -412,7 +422,8 @@ namespace iDEAL_LODR.Controllers
 
 
                     string templatePath = Config.Get("RepositoryPath") + Config.Get("TemplatePath");
-                    string inputFilePath = Path.Combine(templatePath, "ACMDataContent.xlsx");
+                    string inputFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".xlsx");
+                    System.IO.File.Copy(Path.Combine(templatePath, "ACMDataContent.xlsx"), inputFilePath);
                     var InputFilePath = new FileInfo(inputFilePath);
 
                     var FinalOutputValue1 = finalOutputValue.Select(x => new {
@@ -470,6 +481,7 @@ namespace iDEAL_LODR.Controllers
                         objWorksheet.DeleteRow(8, rowscount);
                         objExcelpackage.Save();
                     }
+                    System.IO.File.Delete(inputFilePath);
                 }
 
 
