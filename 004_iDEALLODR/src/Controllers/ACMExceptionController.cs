@@ -262,7 +262,9 @@ namespace iDEAL_LODR.Controllers
                     List<Object> objCheckList = ClsCommonMethods.DataTableToList(typeof(Models.ACMException), ACMExReportList);
                     List<Models.ACMException> achmListData = objCheckList.Cast<Models.ACMException>().ToList();
                     string enContFolder = Config.Get("RepositoryPath") + Config.Get("TemplatePath");
-                    string in_file = Path.Combine(enContFolder, "AcmExceptionReporting.xlsx");
+                    string template_file = Path.Combine(enContFolder, "AcmExceptionReporting.xlsx");
+                    string in_file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+                    System.IO.File.Copy(template_file, in_file);
 
                     FileInfo existingFile = new FileInfo(in_file);
                     var excelData = achmListData.Select((x, index) => new
@@ -323,6 +325,7 @@ namespace iDEAL_LODR.Controllers
                         worksheet.DeleteRow(4, totalRows);
                         xlPackage.Save();
                     }
+                    System.IO.File.Delete(in_file);
                 }
             }
             catch (Exception ex)
