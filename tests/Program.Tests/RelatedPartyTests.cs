@@ -214,6 +214,21 @@ namespace LODR.Tests
         }
 
         [Fact]
+        public async Task ExportOfAllUsersGivesASubsidiaryUserOnlyTheirOwnRows()
+        {
+            AddUser(Clerk + "b", Entity, questionId: "1");
+            Assert.Equal("Excel file uploaded successfully", (string)(await Upload(await SignedIn(_factory, Clerk + "b"), Transaction("HO001", 900, "15/01/2026")))["msg"]);
+            HttpClient client = await SignedIn(_factory, Clerk);
+            await Upload(client, Transaction("HO001", 500, "15/01/2026"));
+
+            byte[] file = await client.GetByteArrayAsync($"/Dashboard/ExportToExcelRelatedParty?StartDate={Start}&EndDate={End}&entityCode=All&userid=All");
+
+            using var package = new ExcelPackage(new MemoryStream(file));
+            ExcelWorksheet sheet = package.Workbook.Worksheets[0];
+            Assert.Equal((Clerk, ""), (sheet.Cells[8, 36].Text, sheet.Cells[9, 36].Text));
+        }
+
+        [Fact]
         public async Task DateHelpersGiveTheYearTheLatestMasterDateAndWhetherRowsExist()
         {
             HttpClient client = await SignedIn(_factory, Clerk);

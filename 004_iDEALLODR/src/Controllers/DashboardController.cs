@@ -1230,9 +1230,11 @@ namespace iDEAL_LODR.Controllers
         {
             var SubType = HttpContext.Session.GetString("SubType").Replace("|", ",");
             var role = HttpContext.Session.GetString("Role") ?? "";
+            string loginId = HttpContext.Session.GetString("LoginId") ?? "";
             int roleFlag = role == CommonClass.Config.Get("HOId") ? 1
                              : role == "HO" ? 2
                              : 3;
+            userid = (role == CommonClass.Config.Get("HOId") || role == "HO") ? userid : loginId;
             byte[] fileContent = Array.Empty<byte>();
             DataTable dt = new DataTable();
             try
@@ -1241,7 +1243,7 @@ namespace iDEAL_LODR.Controllers
                 {
                     dt = ClsCommonMethods.FetchRelatedListUsingEntityCode("SP_GET_RELATED_PARTY_DETAILS", "All", StartDate, EndDate, userid, roleFlag);
                 }
-                if (entityCode == "All" && roleFlag == 2)
+                else if (entityCode == "All" && roleFlag == 2)
                 {
                     dt = ClsCommonMethods.FetchRelatedListUsingEntityCode("SP_GET_RELATED_PARTY_DETAILS", SubType, StartDate, EndDate, userid, roleFlag);
                 }
@@ -1256,7 +1258,9 @@ namespace iDEAL_LODR.Controllers
                     var models = objList.Cast<RelatedParty>().ToList();
                     string repoPath = CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("TemplatePath");
                     var relatedPartyTemplate = System.IO.Path.Combine(repoPath, "RelatedPartyContent.xlsx");
-                    FileInfo fileInfo = new FileInfo(relatedPartyTemplate);
+                    string tempFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".xlsx");
+                    System.IO.File.Copy(relatedPartyTemplate, tempFile);
+                    FileInfo fileInfo = new FileInfo(tempFile);
                     var exportData = models.Select(x => new { x.SR_NO, x.PARTY_ENTITY_CODE, x.NAME_OF_PARTY, x.PARTY_PAN, x.COUNTERPARTY_ENTITY_CODE, x.NAME_OF_COUNTERPARTY, x.COUNTERPARTY_PAN, x.RELATION_OF_COUNTERPARTY, x.TYPE_OF_RELATED_PARTY_TRANSACTION, x.DETAIL_OF_RELATED_PARTY_TRANSACTION, x.VALUE_OF_RELATED_PARTY_TRANSACTION, x.REMARKS_ON_APPROVAL_BY_AUDIT_COMMITTE, x.VALUE_OF_TRANSACTION, x.OPENING_BAL, x.CLOSING_BAL, x.NATURE_OF_INDEBTNESS, x.DETAILS_OF_OTHER_DEBTNESS, x.COST, x.TENURE, x.NATURE, x.INTREST_RATE, x.TENURE_LOANS, x.SECURED_OR_UNSECURED, x.PURPOSE_OF_FUND_UTILISATION, x.NOTES, x.TRANSACTION_DATE, x.NATURE_OF_TRANSACTION, x.BASIC_OF_ALP, APPROVALS = x.APPROVAL_TYPE + "-" + x.APPROVAL_BY,APPROVAL_ID = x.APPROVAL_ID + "-" + x.APPROVAL_VALID_TILL,
                         x.RIL_ACM_APPROVAL, x.REIMBURSEMENT, x.ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME, x.APPROVAL_DATE, x.JUSTIFICATION_FOR_ALP, x.USER_ID })
                         .ToList();
@@ -1275,8 +1279,8 @@ namespace iDEAL_LODR.Controllers
                         startCell.LoadFromCollection(exportData, false);
                         package.Save();
                     }
-                    fileContent = System.IO.File.ReadAllBytes(relatedPartyTemplate);
-                    // TO DELETE EXTRA ROWS FROM TEMPLATE
+                    fileContent = System.IO.File.ReadAllBytes(tempFile);
+                    // TO DELETE EXTRA ROWS FROM TEMPLATE COPY
                     using (var package = new ExcelPackage(fileInfo))
                     {
                         ExcelWorksheet worksheet = package.Workbook.Worksheets[0];
@@ -1284,6 +1288,7 @@ namespace iDEAL_LODR.Controllers
                         worksheet.DeleteRow(8, entityCount);
                         package.Save();
                     }
+                    System.IO.File.Delete(tempFile);
                 }
             }
             catch (Exception ex)
@@ -1519,15 +1524,14 @@ namespace iDEAL_LODR.Controllers
                         party.BREIF_PARTICULAR_OF_TRANSACTION = Convert.ToString(row["BREIF_PARTICULAR_OF_TRANSACTION"]);
                         party.BASIC_OF_ALP = Convert.ToString(row["BASIC_OF_ALP"]);
                         party.APPROVAL_ID = Convert.ToString(row["APPROVAL_ID"]);
-                        var submittedDate = DateTime.ParseExact(Convert.ToString(row["APPROVAL_VALID_TILL"]), "dd/MM/yyyy", CultureInfo.InvariantCulture);
+                        DateTime.TryParse(Convert.ToString(row["APPROVAL_VALID_TILL"]), CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime submittedDate);
                         party.APPROVAL_VALID_TILL = submittedDate;
 
                         party.REIMBURSEMENT = Convert.ToString(row["REIMBURSEMENT"]);
                         party.ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME = Convert.ToString(row["ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME"]);
                         var REPORTING_DATE = DateTime.ParseExact(Convert.ToString(row["REPORTING_DATE"]), "dd/MM/yyyy", CultureInfo.InvariantCulture);
                         party.REPORTING_DATE = REPORTING_DATE;
-                        var UPLOADED_Date = DateTime.ParseExact(Convert.ToString(row["UPLOAD_DATE"]), "dd/MM/yyyy", CultureInfo.InvariantCulture);
-                        party.UPLOAD_DATE = UPLOADED_Date.ToString();
+                        party.UPLOAD_DATE = Convert.ToString(row["UPLOAD_DATE"]);
                         party.RECORD_STATUS = Convert.ToInt32(row["RECORD_STATUS"]);
                         party.RIL_ACM_APPROVAL = Convert.ToDouble(row["SOLLERA_ACM_APPROVAL"]);
                         party.VALUE_OF_RELATED_PARTY_TRANSACTION = Convert.ToDouble(row["VALUE_OF_RELATED_PARTY_TRANSACTION"]);
