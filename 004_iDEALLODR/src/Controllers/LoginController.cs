@@ -564,6 +564,10 @@ namespace iDEAL_LODR.Controllers
                         return View(fpObj);
                     }
                 }
+                if (!ModelState.IsValid)
+                {
+                    return View(fpObj);
+                }
                 return RedirectToAction("UpdatePassword", "Login", new { LoginId = fpObj.loginId, QuetionId = fpObj.PropPubIntQuestionId, Ans = fpObj.PropPubStrAnswer });
 
             }
