@@ -752,8 +752,7 @@ namespace iDEAL_LODR.Controllers
 
                     }
                 }
-                package.Save();
-                logger.Information("Excel package saved with worksheet: {SheetName}", sheetName);
+                logger.Information("Excel package populated with worksheet: {SheetName}", sheetName);
             }
             #endregion
         }
@@ -893,7 +892,6 @@ namespace iDEAL_LODR.Controllers
                         }
                         // Auto-fit the columns in the worksheet to accommodate the loaded data
                         worksheet.Columns.AutoFit();
-                        package.Save();
                         excelData = package.GetAsByteArray();
                     }
                 }
@@ -915,7 +913,7 @@ namespace iDEAL_LODR.Controllers
             string subType = HttpContext.Session.GetString("SubType").Replace("|", ",");
             string role = HttpContext.Session.GetString("Role");
             string userID = HttpContext.Session.GetString("LoginId");
-            int role2 = role == Config.Get("HOId") ? 0 : 1;
+            int role2 = role == Config.Get("HOId") ? 1 : 2;
 
             DataTable dt = ClsCommonMethods.FetchReportsByReportingDateExport(StartDate, EndDate, rptType, subType, role2, userID);
 
@@ -973,7 +971,6 @@ namespace iDEAL_LODR.Controllers
                     dataRange.Style.Border.Right.Style = ExcelBorderStyle.Thin;
                     dataRange.Style.Border.Bottom.Style = ExcelBorderStyle.Thin;
                     worksheet.Cells.AutoFitColumns();
-                    package.Save();
                 }
             }
             #endregion
