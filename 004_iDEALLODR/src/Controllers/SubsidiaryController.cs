@@ -215,7 +215,6 @@ namespace iDEAL_LODR.Controllers
                             }
                         }
                         sheet.Columns.AutoFit();
-                        package.Save();
                         excelbytedata = package.GetAsByteArray();
                     }
                 }
