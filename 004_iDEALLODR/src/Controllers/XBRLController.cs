@@ -163,7 +163,7 @@ namespace iDEAL_LODR.Controllers
                                     foreach (DataColumn Dc in dt.Columns)
                                     {
                                         var LocField = mappedFields.Where(a => a.Split('~')[1].Trim().ToUpper() == Dc.ColumnName.ToUpper());
-                                        string LocMatch = string.Empty;
+                                        string LocMatch = LocField.Count() > 0 ? LocField.First() : string.Empty;
                                         if (LocField.Count() > 0
                                                && LocMatch.Split('~')[0].Trim().ToUpper() != "PRELNKBASEID")
                                         {
