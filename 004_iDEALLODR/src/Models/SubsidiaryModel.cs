@@ -123,7 +123,7 @@ namespace iDEAL_LODR.Models
             {
                 foreach (var xEle in SubsidiaryList.RequestedSelected)
                 {
-                    // One item is created per selected code, outside the row loop below.
+                    // One item is created per selected code; the head-office rows below get one each.
                     ClsSubsidiaryModel item = new ClsSubsidiaryModel();
                     // The head-office code is handled by reading the master procedure directly,
                     // and every other code by looking it up among related parties.
@@ -134,9 +134,9 @@ namespace iDEAL_LODR.Models
                         {
                             foreach (DataRow drow in dtComp.Rows)
                             {
-                                // Every row overwrites the same item and adds it again, so for
-                                // several rows the list holds repeated references carrying the
-                                // last row's values.
+                                // Each row gets its own item, so every entity keeps its own
+                                // values in the list.
+                                item = new ClsSubsidiaryModel();
                                 item.EntityCode = Convert.ToString(drow["ENTITY_CODE"]);
                                 item.EntityName = Convert.ToString(drow["NAME_OF_THE_ENTITY"]);
                                 item.EntityOff = Convert.ToBoolean(drow["SUB_LOGIN_ACCESS"]);
