@@ -143,6 +143,20 @@ namespace LODR.Tests
             Assert.Equal("", sheet.Cells[9, 2].Text);
         }
 
+        [Fact]
+        public async Task ExportOfAllUsersGivesASubsidiaryUserOnlyTheirOwnRows()
+        {
+            AddUser("clerk", Entity, questionId: "1");
+            HttpClient client = await SignedIn(_factory, "clerk");
+            Earlier(100, "01-Jan-26 09:00");
+            await Upload(client, Transaction(500, "15/01/2026", "2.5"));
+
+            ExcelWorksheet sheet = await AcmTests.Sheet(client, $"/DataPreparation/ExportToExcelRelatedParty?StartDate={Start}&EndDate={End}&entityCode=All&userid=All");
+
+            Assert.Equal(("500", "clerk"), (sheet.Cells[8, 13].Text, sheet.Cells[8, 36].Text));
+            Assert.Equal("", sheet.Cells[9, 2].Text);
+        }
+
         /// <summary>An upload of the administrator made before the test, of one transaction of this value.</summary>
         private void Earlier(double value, string uploadDate) =>
             Execute("INSERT INTO TBL_RELATED_PARTY_DETAILS (PARTY_ENTITY_CODE, NAME_OF_PARTY, COUNTERPARTY_ENTITY_CODE, NAME_OF_COUNTERPARTY, " +

@@ -301,6 +301,10 @@ namespace WelmeTro.Controllers
             var AccSubsidiary = HttpContext.Session.GetString("SubType").Replace("|", ",");
             var accessType = HttpContext.Session.GetString("Role") ?? "";
             var loginType = accessType == CommonClass.Config.Get("HOId") ? 1 : (accessType == "HO" ? 2 : 3);
+            if (accessType == "User")
+            {
+                userid = HttpContext.Session.GetString("LoginId");
+            }
             byte[] fileBytes = Array.Empty<byte>();
             DataTable dataBySubsidiaryTable = new DataTable();
             try
@@ -324,7 +328,8 @@ namespace WelmeTro.Controllers
                     var dataBySubsidiaryList = CommonClass.ClsCommonMethods.DataTableToList(typeof(RelatedParty), (dataBySubsidiaryTable));
                     var relatedPartyList = dataBySubsidiaryList.Cast<RelatedParty>().ToList();
                     String templatePath = CommonClass.Config.Get("RepositoryPath") + CommonClass.Config.Get("TemplatePath");
-                    string templateFilePath = Path.Combine(templatePath, "RelatedPartyContent.xlsx");
+                    string templateFilePath = Path.GetTempFileName();
+                    System.IO.File.Copy(Path.Combine(templatePath, "RelatedPartyContent.xlsx"), templateFilePath, true);
                     var templateFile = new FileInfo(templateFilePath);
 
                     var outputData = relatedPartyList.Select(x => new
@@ -386,7 +391,7 @@ namespace WelmeTro.Controllers
                     // Read file into byte array
                     fileBytes = System.IO.File.ReadAllBytes(templateFilePath);
 
-                    // Remove the loaded rows from the template again
+                    // Remove the loaded rows from the working copy again
                     using (ExcelPackage package = new ExcelPackage(templateFile))
                     {
                         var worksheet = package.Workbook.Worksheets[0];
@@ -394,6 +399,7 @@ namespace WelmeTro.Controllers
                         worksheet.DeleteRow(8, outputDataCount);
                         package.Save();
                     }
+                    System.IO.File.Delete(templateFilePath);
                 }
 
             }
@@ -1355,13 +1361,13 @@ namespace WelmeTro.Controllers
                             objModelMaster.BREIF_PARTICULAR_OF_TRANSACTION = Convert.ToString(rw["BREIF_PARTICULAR_OF_TRANSACTION"]);
                             objModelMaster.BASIC_OF_ALP = Convert.ToString(rw["BASIC_OF_ALP"]);
                             objModelMaster.APPROVAL_ID = Convert.ToString(rw["APPROVAL_ID"]);
-                            DateTime approvalValidTill = DateTime.ParseExact(Convert.ToString(rw["APPROVAL_VALID_TILL"]), "dd/MM/yyyy", CultureInfo.InvariantCulture);
+                            DateTime.TryParse(Convert.ToString(rw["APPROVAL_VALID_TILL"]), CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime approvalValidTill);
                             objModelMaster.APPROVAL_VALID_TILL = approvalValidTill;
                             objModelMaster.REIMBURSEMENT = Convert.ToString(rw["REIMBURSEMENT"]);
                             objModelMaster.ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME = Convert.ToString(rw["ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME"]);
                             DateTime reportingDate = DateTime.ParseExact(Convert.ToString(rw["REPORTING_DATE"]), "dd/MM/yyyy", CultureInfo.InvariantCulture);
                             objModelMaster.REPORTING_DATE = reportingDate;
-                            DateTime uploadDate = DateTime.ParseExact(Convert.ToString(rw["UPLOAD_DATE"]), "dd/MM/yyyy", CultureInfo.InvariantCulture);
+                            string uploadDate = Convert.ToString(rw["UPLOAD_DATE"]);
                             objModelMaster.UPLOAD_DATE = uploadDate.ToString();
                             objModelMaster.RECORD_STATUS = Convert.ToInt32(rw["RECORD_STATUS"]);
                             objModelMaster.RIL_ACM_APPROVAL = Convert.ToDouble(rw["RIL_ACM_APPROVAL"]);
