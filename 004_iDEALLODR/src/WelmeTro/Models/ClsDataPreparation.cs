@@ -63,6 +63,8 @@ namespace WelmeTro.Models
             // skipped, so the list can hold nulls.
             var reportNames = xd.Descendants("Return").Select(x => (string)x.Attribute("Name")).ToList();
 
+            ReportNames = reportNames;
+
             // Create the ViewModel instance correctly
             ClsDataPreparation VM = new ClsDataPreparation
             {
