@@ -204,7 +204,8 @@ namespace iDEAL_LODR.Controllers
                     // ACMReports_05-01-2024-14-30-07.xlsx. Two exports within the same second get
                     // the same name.
                     FileName = RptType != 1 ? $"ACMFinalReports_{DateTime.Now.ToString("dd-MM-yyyy-HH-mm-ss")}.xlsx" : $"ACMReports_{DateTime.Now.ToString("dd-MM-yyyy-HH-mm-ss")}.xlsx";
-                    string template = excelfilePath;
+                    string template = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".xlsx");
+                    System.IO.File.Copy(excelfilePath, template);
                     var excelFile = new FileInfo(template);
                     // EPPlus refuses to open packages until a license context is set. It is a
                     // static setting, so this line applies to the whole process.
@@ -258,12 +259,12 @@ namespace iDEAL_LODR.Controllers
                             }
                         }
                         // The workbook is read back from disk only after the save above has
-                        // written the filled rows into the template file itself, so these bytes
+                        // written the filled rows into this export's copy of the template, so these bytes
                         // hold the data. Moving this read before the first using block would
                         // return the empty template.
                         exceldata = System.IO.File.ReadAllBytes(template);
-                        // The template file on disk is reopened and the data rows are deleted
-                        // again, so the next export starts from the same layout. The bytes already
+                        // The copy on disk is reopened and the data rows are deleted
+                        // again. The bytes already
                         // read above are not affected by this change.
                         using (ExcelPackage readworksheet = new ExcelPackage(excelFile))
                         {
@@ -345,6 +346,7 @@ namespace iDEAL_LODR.Controllers
                             }
                         }
                     }
+                    System.IO.File.Delete(template);
                 }
             }
             catch (Exception ex)
