@@ -1367,8 +1367,7 @@ namespace WelmeTro.Controllers
                             objModelMaster.ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME = Convert.ToString(rw["ASSETS_OR_LIABILITIES_OR_ASSET_OR_INCOME"]);
                             DateTime reportingDate = DateTime.ParseExact(Convert.ToString(rw["REPORTING_DATE"]), "dd/MM/yyyy", CultureInfo.InvariantCulture);
                             objModelMaster.REPORTING_DATE = reportingDate;
-                            string uploadDate = Convert.ToString(rw["UPLOAD_DATE"]);
-                            objModelMaster.UPLOAD_DATE = uploadDate.ToString();
+                            objModelMaster.UPLOAD_DATE = Convert.ToString(rw["UPLOAD_DATE"]);
                             objModelMaster.RECORD_STATUS = Convert.ToInt32(rw["RECORD_STATUS"]);
                             objModelMaster.RIL_ACM_APPROVAL = Convert.ToDouble(rw["RIL_ACM_APPROVAL"]);
                             objModelMaster.VALUE_OF_RELATED_PARTY_TRANSACTION = Convert.ToDouble(rw["VALUE_OF_RELATED_PARTY_TRANSACTION"]);
