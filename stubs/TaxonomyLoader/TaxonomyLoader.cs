@@ -1,5 +1,5 @@
 // Stand-in for the outside XBRL taxonomy library "TaxonomyLoader" (not served here).
-// Only the types and members that 003_WelmeTroModels reads (ClsCommon.cs), as plain data
+// Only the types and members that WelmeTroModels reads (ClsCommon.cs), as plain data
 // holders. Nothing in the project loads a taxonomy, so the DTS stays empty.
 
 namespace TaxonomyLoader
