@@ -142,32 +142,32 @@ namespace WelmeTro.Models
             {
                 // Each stored entry is a wrapper xbrl element, so its first child is the context
                 // itself.
-                XElement bvb = cntxRef.Elements().First();
-                bool sdr = false;
+                XElement context = cntxRef.Elements().First();
+                bool periodMatches = false;
                 reqCntxtId = string.Empty;
                 if (ObjClsTagDetailRef.PropPubDTDateFrom != "")
                 {
-                    if (bvb.Attribute("id").Value.Contains("fromto_" + ObjClsTagDetailRef.PropPubDTDateFrom + "_" + ObjClsTagDetailRef.PropPubDTDateTo))
+                    if (context.Attribute("id").Value.Contains("fromto_" + ObjClsTagDetailRef.PropPubDTDateFrom + "_" + ObjClsTagDetailRef.PropPubDTDateTo))
                     {
-                        sdr = true;
+                        periodMatches = true;
                     }
                 }
                 else
                 {
-                    if (bvb.Attribute("id").Value.Contains("asof_" + ObjClsTagDetailRef.PropPubDTDateTo))
+                    if (context.Attribute("id").Value.Contains("asof_" + ObjClsTagDetailRef.PropPubDTDateTo))
                     {
-                        sdr = true;
+                        periodMatches = true;
                     }
                 }
-                if (bvb.Elements().Elements().Where(a => a.Name.LocalName == "segment").Count() > 0)
+                if (context.Elements().Elements().Where(a => a.Name.LocalName == "segment").Count() > 0)
                 {
-                    XElement erw = bvb.Elements().Elements().Where(a => a.Name.LocalName == "segment").First();
-                    if (ObjClsTagDetailRef.PropPubLstXmlNodeTagDimension != null && ObjClsTagDetailRef.PropPubLstXmlNodeTagDimension.Count() == erw.Elements().Count())
+                    XElement segment = context.Elements().Elements().Where(a => a.Name.LocalName == "segment").First();
+                    if (ObjClsTagDetailRef.PropPubLstXmlNodeTagDimension != null && ObjClsTagDetailRef.PropPubLstXmlNodeTagDimension.Count() == segment.Elements().Count())
                     {
                         int idx = 0;
-                        foreach (XElement dval in erw.Elements())
+                        foreach (XElement dval in segment.Elements())
                         {
-                            string afs = string.Empty;
+                            string member = string.Empty;
                             if (dval.Name.LocalName == "typedMember")
                             {
                                 string tm = ObjClsTagDetailRef.PropPubLstXmlNodeTagDimension.ToList()[idx].Split('~')[0];
@@ -181,16 +181,16 @@ namespace WelmeTro.Models
                             }
                             else
                             {
-                                afs = dval.Attribute("dimension").Value + "~" + dval.Value;
-                                if (ObjClsTagDetailRef.PropPubLstXmlNodeTagDimension.ToList()[idx] == afs)
+                                member = dval.Attribute("dimension").Value + "~" + dval.Value;
+                                if (ObjClsTagDetailRef.PropPubLstXmlNodeTagDimension.ToList()[idx] == member)
                                     idx++;
                             }
                         }
                         if (idx == ObjClsTagDetailRef.PropPubLstXmlNodeTagDimension.Count())
                         {
-                            if (sdr)
+                            if (periodMatches)
                             {
-                                reqCntxtId = bvb.Attribute("id").Value;
+                                reqCntxtId = context.Attribute("id").Value;
                                 break;
                             }
                         }
