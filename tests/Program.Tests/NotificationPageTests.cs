@@ -3,14 +3,15 @@ using LODRNotificationFileIO;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static LODR.Tests.SignInTests;
 
 namespace LODR.Tests
 {
     /// <summary>
     /// The notification settings pages (NotificationReturnDetails.xml, seeded with the roles HO and
     /// User) and the log of the queue the service sends from (Notifications.xml), through the web
-    /// app. The log reads the repository through the host's configuration, pointed here at the
-    /// tests' copy.
+    /// app, signed in as the administrator. The log reads the repository through the host's
+    /// configuration, pointed here at the tests' copy.
     /// </summary>
     public class NotificationPageTests : IClassFixture<WebApplicationFactory<Program>>
     {
@@ -19,7 +20,7 @@ namespace LODR.Tests
         public NotificationPageTests(WebApplicationFactory<Program> factory)
         {
             TestRepository.Reset();
-            _client = factory.WithWebHostBuilder(b => b.UseSetting("RepositoryPath", "TestRepository/")).CreateClient();
+            _client = SignedIn(factory.WithWebHostBuilder(b => b.UseSetting("RepositoryPath", "TestRepository/"))).GetAwaiter().GetResult();
         }
 
         [Fact]

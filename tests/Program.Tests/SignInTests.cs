@@ -101,9 +101,12 @@ namespace LODR.Tests
         [Fact]
         public async Task WithoutASessionTheFilterSendsToTheSignInPage()
         {
-            HttpResponseMessage response = await Client().GetAsync("/Home/Index");
+            foreach (string page in new[] { "/Home/Index", "/Notification/Index", "/NotificationLog/Index" })
+            {
+                HttpResponseMessage response = await Client().GetAsync(page);
 
-            Assert.Equal("/", response.Headers.Location.OriginalString);
+                Assert.Equal("/", response.Headers.Location.OriginalString);
+            }
         }
 
         [Fact]

@@ -12,6 +12,7 @@ using iDEAL_LODR.Models;
 
 namespace iDEAL_LODR.Controllers
 {
+    [ServiceFilter(typeof(CustomAuthorizationFilter))]
     public class NotificationController : Controller
     {
         private readonly ILogger logger = Serilog.Log.ForContext<NotificationController>();

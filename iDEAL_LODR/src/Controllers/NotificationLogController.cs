@@ -7,6 +7,7 @@ using System.Linq;
 
 namespace iDEAL_LODR.Controllers
 {
+    [ServiceFilter(typeof(CustomAuthorizationFilter))]
     public class NotificationLogController : Controller
     {
         private readonly IConfiguration _config;
