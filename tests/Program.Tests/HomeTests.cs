@@ -102,7 +102,7 @@ namespace LODR.Tests
         {
             HttpClient client = await SignedIn(_factory, "admin");
 
-            JObject reply = await Post(client, "/Home/LoadSubsidiaryStatusBySubsidiary", ("entityCode", A), ("entityCode", B), ("reportingDate", ""));
+            JObject reply = await Post(client, "/Home/LoadSubsidiaryStatusBySubsidiary", ("entityCode", prefix + "X"), ("entityCode", A), ("entityCode", B), ("reportingDate", ""));
 
             Assert.Equal(new[] { ("Company A", "In process"), ("Company B", "Not submitted") }, reply["data"].Select(r => ((string)r["NAME_OF_PARTY"], (string)r["STATUS"])));
         }

@@ -614,7 +614,7 @@ namespace iDEAL_LODR.Controllers
                             else
                         {
                                 _logger.Warning("No records found for entity code {Code}", code);
-                            return Json(new { success=true,message= "No Records found",data= subsidiaryRecords });
+                            continue;
                             }
                         }
                         else
