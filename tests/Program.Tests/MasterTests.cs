@@ -76,6 +76,16 @@ namespace LODR.Tests
         }
 
         [Fact]
+        public async Task UploadTakesFromAndToDatesKeptAsDatesInTheWorkbook()
+        {
+            object[] rate = Rate("A", 83.5);
+            (rate[8], rate[9]) = (new DateTime(2026, 4, 1), new DateTime(2026, 6, 30));
+
+            Assert.True((bool)(await Upload(await SignedIn(_factory), 2, rate))["success"]);
+            Assert.Equal("2026-06-30", Scalar("SELECT to_char(TODATE, 'YYYY-MM-DD') FROM TBL_CURRENCY_RATE_MASTER WHERE CURRENCY_CODE = :c", ("c", prefix + "A")));
+        }
+
+        [Fact]
         public async Task UploadWithAnEmptyRequiredCellIsRefusedWithTheErrorFile()
         {
             HttpClient client = await SignedIn(_factory);
@@ -342,6 +352,10 @@ namespace LODR.Tests
                 for (int c = 0; c < rows[r].Length; c++)
                 {
                     sheet.Cells[firstRow + r, c + 1].Value = rows[r][c];
+                    if (rows[r][c] is DateTime)
+                    {
+                        sheet.Cells[firstRow + r, c + 1].Style.Numberformat.Format = "dd-MMM-yyyy";
+                    }
                 }
             }
             return package.GetAsByteArray();

@@ -1010,7 +1010,7 @@ namespace iDEAL_LODR.Controllers
                                             {
                                                 if (value != null)
                                                 {
-                                                    string tempValue = CommonClass.ClsCommonSanitization.SanitizeAndEncode(Convert.ToString(value));
+                                                    string tempValue = CommonClass.ClsCommonSanitization.SanitizeAndEncode(value is double oaDate ? DateTime.FromOADate(oaDate).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) : Convert.ToString(value));
                                                     if (DateTime.TryParseExact(tempValue, new[] { "dd-MMM-yy", "dd-MMM-yyyy", "dd/MM/yyyy" }, new CultureInfo("en-GB"), DateTimeStyles.None, out var dateValue))
                                                     {
                                                         Obj.FROMDATE = DateTime.ParseExact(dateValue.ToString("dd-MMM-yyyy"), "dd-MMM-yyyy", CultureInfo.InvariantCulture);
@@ -1027,7 +1027,7 @@ namespace iDEAL_LODR.Controllers
                                             {
                                                 if (value != null)
                                                 {
-                                                    string tempValue = CommonClass.ClsCommonSanitization.SanitizeAndEncode(Convert.ToString(value));
+                                                    string tempValue = CommonClass.ClsCommonSanitization.SanitizeAndEncode(value is double oaDate ? DateTime.FromOADate(oaDate).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) : Convert.ToString(value));
                                                     if (DateTime.TryParseExact(tempValue, new[] { "dd-MMM-yy", "dd-MMM-yyyy", "dd/MM/yyyy" }, new CultureInfo("en-GB"), DateTimeStyles.None, out var dateValue))
                                                     {
                                                         Obj.TODATE = DateTime.ParseExact(dateValue.ToString("dd-MMM-yyyy"), "dd-MMM-yyyy", CultureInfo.InvariantCulture);
@@ -1110,7 +1110,7 @@ namespace iDEAL_LODR.Controllers
                                         if (isdeleted)
                                         {
                                             var lstresult = ImportMasterBulkData(maindt, MasterFlag);
-                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.Get("SubType").ToString());
+                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.GetString("SubType"));
 
                                             if (Stagingdt.Rows.Count > 0)
                                             {
@@ -1220,7 +1220,7 @@ namespace iDEAL_LODR.Controllers
                                         if (isdeleted)
                                         {
                                             var lstresult = ImportMasterBulkData(maindt, MasterFlag);
-                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.Get("SubType").ToString());
+                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.GetString("SubType"));
 
                                             if (Stagingdt.Rows.Count > 0)
                                             {
@@ -1348,7 +1348,7 @@ namespace iDEAL_LODR.Controllers
                                         if (isdeleted)
                                         {
                                             var lstresult = ImportMasterBulkData(maindt, MasterFlag);
-                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.Get("SubType").ToString());
+                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.GetString("SubType"));
 
                                             if (Stagingdt.Rows.Count > 0)
                                             {
@@ -1473,7 +1473,7 @@ namespace iDEAL_LODR.Controllers
                                         if (isdeleted)
                                         {
                                             var lstresult = ImportMasterBulkData(maindt, MasterFlag);
-                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.Get("SubType").ToString());
+                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.GetString("SubType"));
 
                                             if (Stagingdt.Rows.Count > 0)
                                             {
@@ -1641,7 +1641,7 @@ namespace iDEAL_LODR.Controllers
                                         if (isdeleted)
                                         {
                                             var lstresult = ImportMasterBulkData(maindt, MasterFlag);
-                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.Get("SubType").ToString());
+                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.GetString("SubType"));
 
                                             if (Stagingdt.Rows.Count > 0)
                                             {
@@ -1765,7 +1765,7 @@ namespace iDEAL_LODR.Controllers
                                         if (isdeleted)
                                         {
                                             var lstresult = ImportMasterBulkData(maindt, MasterFlag);
-                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.Get("SubType").ToString());
+                                            var Stagingdt = ImportMasterBulkDataToTable(lstresult, RtpDate, MasterFlag, HttpContext.Session.GetString("SubType"));
 
                                             if (Stagingdt.Rows.Count > 0)
                                             {
