@@ -569,7 +569,17 @@ namespace iDEAL_LODR.Controllers
                         //insert data
                         if (Results)
                         {
-                            bool finalResult = ClsCommonMethods.ImportUsingOracleBulkCopyXBRL("TBL_RELATED_GEN_INFO", dt1);
+                            bool finalResult;
+                            try
+                            {
+                                finalResult = ClsCommonMethods.ImportUsingOracleBulkCopyXBRL("TBL_RELATED_GEN_INFO", dt1);
+                            }
+                            catch (Exception)
+                            {
+                                // The old rows are already deleted: put them back before failing.
+                                ClsCommonMethods.ImportUsingOracleBulkCopyXBRL("TBL_RELATED_GEN_INFO", dtGenInfo);
+                                throw;
+                            }
                             if (finalResult)
                             {
                                 return Json(new { Success = true, Message = "General Info updated sucessfully" });
