@@ -213,8 +213,7 @@ namespace CommonClass
         {
             try
             {
-                // This connection is not wrapped in using. It is closed only on the success path.
-                OracleConnection conn = new OracleConnection(Config.Get("DBConnection"));
+                using OracleConnection conn = new OracleConnection(Config.Get("DBConnection"));
                 conn.Open();
 
                 using (OracleCommand orclCmd = new OracleCommand(SPName, conn))
