@@ -98,8 +98,9 @@ namespace CommonClass
                     }
                     else if (MasterFlag == 6)
                     {
-                        cmd.CommandText = "CREATE TABLE TB_DROPDOWN_MASTER_ACM_RPTNG" +
-                       "(SR_NO NUMBER NULL, DESCRIPTION VARCHAR2(250) NULL)";
+                        cmd.CommandText = "CREATE TABLE TBL_SOLLERA_APPRO_SUB_MASTER_TEMP" +
+                       "(PARTY_NAME VARCHAR2(250) NULL, PARTY_ENTITY_CODE VARCHAR2(50) NULL, COUNTERPARTY_NAME VARCHAR2(250) NULL, COUNTERPARTY_ENTITY_CODE VARCHAR2(50) NULL" +
+                       ", RIL_APPROVAL NUMBER NULL, ISACTIVE NUMBER NULL, UPDATED_DATE TIMESTAMP(6) NULL)";
                     }
                     cmd.Connection = con;
                     cmd.ExecuteNonQuery();
