@@ -1593,8 +1593,7 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
         /// <summary>
         /// Runs each item's update queries only when its condition query finds no rows. The flag
         /// decides whether this happens item by item or as one all-or-nothing pass at the end. An
-        /// item whose condition query finds rows is reported with status -1 and a null row list. An
-        /// item whose condition query finds no rows adds nothing to the result in this first pass.
+        /// item whose condition query finds rows is reported with status -1 and a null row list.
         /// </summary>
         public List<ClsConditionalReturn> FunPubConditionalExecuteNonQuery(List<ClsConditionalQuery> ObjDicStrStrLocQueries,bool ObjBoolInsertSatisfiedQueries)
         {
@@ -1619,8 +1618,9 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
             foreach (var Item in ObjDicStrStrLocQueries)
             {
                 objIDbCommand.Connection = objIDbConnection;
-                // A non-null condition query is only checked here. Its update queries run later,
-                // and only in the all-or-nothing pass when the flag is false.
+                bool condRowsFound = false;
+                // An item whose condition query finds rows is reported with -1 here. Otherwise it
+                // goes on like an item with no condition query.
                 if (Item.PropPubStrCondQuery != null)
                 {
                     objIDbCommand.CommandText = Item.PropPubStrCondQuery;
@@ -1634,7 +1634,7 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
                     // produces no table makes this line throw.
                     if (dst.Tables[0].Rows.Count > 0)
                     {
-
+                        condRowsFound = true;
                         dreturn.Add(new ClsConditionalReturn() 
                                     {
                                         PropPubStrQueryId= Item.PropPubStrQueryId,
@@ -1643,11 +1643,11 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
                                     });
                     }
                 }
-                else
+                if (!condRowsFound)
                 {
                     List<int> Lstint = new List<int>();
-                    // When the flag is true, items with no condition query run their updates at
-                    // once. The row counts collected in Lstint are not added to the returned list.
+                    // When the flag is true, the item's updates run at once, and it is reported
+                    // with status 1 and its row counts.
                     if (ObjBoolInsertSatisfiedQueries)
                     {
                         foreach (var ExecQuery in Item.PropPubStrExeQuery)
@@ -1659,10 +1659,11 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
                             }
                             Lstint.Add(objIDbCommand.ExecuteNonQuery());
                         }
+                        dreturn.Add(new ClsConditionalReturn() { PropPubStrQueryId = Item.PropPubStrQueryId, PropPubIntQueryStatus = 1, PropPubIntNoOfRowsAffected = Lstint });
                     }
                     else
                     {
-                        // Status 0 marks an item with no condition query, waiting for the final
+                        // Status 0 marks an item whose updates wait for the final
                         // pass. Its row list stays empty because nothing has run yet.
                         dreturn.Add(new ClsConditionalReturn()
                         {
@@ -1719,7 +1720,7 @@ public DataTable GetTable(string SpName, String ProviderId, String ReportingDate
             }
             
             // Reached when the flag is true, or when some condition query found rows. The returned
-            // list then holds only the -1 and 0 entries gathered above.
+            // list then holds the entries gathered above.
             if (objIDbConnection.State == ConnectionState.Open)
             {
                 objIDbConnection.Close();
