@@ -83,9 +83,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|"  + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|"  + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -100,9 +100,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -121,9 +121,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -142,9 +142,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB ?? "").Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -160,9 +160,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -179,9 +179,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
                                 
@@ -198,9 +198,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -217,9 +217,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -238,9 +238,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -257,9 +257,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -276,9 +276,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -295,9 +295,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -315,9 +315,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -337,9 +337,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 
@@ -357,9 +357,9 @@ namespace CommonClass
                                 ErrorExcel.Root.Add(new XElement("Error"
                                                             , new XAttribute("ErrorNo", CheckedRec.ToString())
                                                             , new XAttribute("Sheet", "SectionB")
-                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA).Name?.ToString() + "|" + dv.SectionB.Attribute(strSecB).Name?.ToString())
-                                                            , new XAttribute("ReportedValue", strSecBValue)
-                                                            , new XAttribute("ExpectedValue", strSecAValue)
+                                                            , new XAttribute("ColumnName", dv.SectionA.Attribute(strSecA)?.Name.ToString() + "|" + dv.SectionB.Attribute(strSecB)?.Name.ToString())
+                                                            , new XAttribute("ReportedValue", strSecBValue ?? string.Empty)
+                                                            , new XAttribute("ExpectedValue", strSecAValue ?? string.Empty)
                                                             , new XAttribute("Description", "Data Reported in Section B for Column " + strSecB + " Does not Match with Section A column " + strSecA + " for Common reported PanNo : " + dv.SectionA.Attribute("PAN").Value)
                                                             ));
 

@@ -338,11 +338,10 @@ namespace CommonClass
                     {
 
 
-                        // Only values strictly below CompareValue are reported. A value equal to
-                        // CompareValue is not reported, even though the message text says "greater
-                        // than".
+                        // Values at or below CompareValue are reported, as the message says the
+                        // value should be greater than it.
                         var stage = (from x in ObjXDocStagging.Descendants("Row").Where(q => q.Attribute("PreLnkBaseId").Value == FieldPID)
-                                     where Convert.ToDecimal((!string.IsNullOrEmpty(x.Attribute(FieldName).Value)) ? x.Attribute(FieldName).Value : "0") < Convert.ToDecimal(CompareValue)
+                                     where Convert.ToDecimal((!string.IsNullOrEmpty(x.Attribute(FieldName).Value)) ? x.Attribute(FieldName).Value : "0") <= Convert.ToDecimal(CompareValue)
                                      select new { PanNo = x.Attribute(PrimaryField).Value, ReportedValue = x.Attribute(FieldName).Value }).ToArray();
 
                         if (stage.Count() > 0)
