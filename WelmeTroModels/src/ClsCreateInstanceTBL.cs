@@ -549,8 +549,8 @@ namespace WelmeTro.Models
             string strbaseType = string.Empty;
             try
             {
-                string strPath = string.Concat(Config.Get("RepositoryPath"), Config.Get("XmlDataBasePath"), PropPubStrReturnId.ToString(), "\\");
-                string xmlPath = string.Empty;
+                string strPath = string.Concat(Config.Get("RepositoryPath"), Config.Get("XmlDataBasePath"), PropPubStrReturnId.ToString(), Path.DirectorySeparatorChar.ToString());
+                string xmlPath = Directory.GetFiles(strPath, "in-rbi-rep-types.xsd", SearchOption.AllDirectories).FirstOrDefault() ?? string.Empty;
 
                 if (File.Exists(xmlPath))
                 {

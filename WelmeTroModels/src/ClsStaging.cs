@@ -43,8 +43,8 @@ namespace WelmeTro.Models
                     throw new Exception("Inproper Input File Format. Only xml File Format Allowed!");
                 }
 
-                XDocument XDocCapital = XDocument.Load(ParamStrStagingPath);
-                // Only direct children of the root are counted and validated here.
+                // Rows inside groups are moved up to the root first, tagged by their group.
+                XDocument XDocCapital = FunPubReGenerateStagingXmlWithoutGroups(ParamStrStagingPath);
                 IEnumerable<XElement> XECapital = XDocCapital.Root.Elements("Row");
 
                 if (XECapital.Count() == 0)
@@ -76,9 +76,7 @@ namespace WelmeTro.Models
                     }
                 }
 
-                // Descendants also reaches "Row" elements nested below the root, which were not
-                // validated above, so such a row without PreLnkBaseId throws when the sequence is
-                // enumerated. The result is lazy and re-reads the document on each enumeration.
+                // The result is lazy and re-reads the document on each enumeration.
                 return XDocCapital.Descendants("Row").Select(a => new ClsStaging
                 {
                     PropPubStrCode = a.Attribute("Code") != null ? a.Attribute("Code").Value : string.Empty,
