@@ -325,8 +325,8 @@ namespace CommonClass
         /// <summary>
         /// Runs the procedure that moves uploaded staging data into the master tables and returns
         /// its result rows. Flag 1 uses the subsidiary procedure with the head office id and the
-        /// parent code. Any other flag goes to SP_MASTERS_UPLOAD. Errors are swallowed, so on
-        /// failure the caller receives an empty table.
+        /// parent code. Any other flag goes to SP_MASTERS_UPLOAD. Errors are rethrown to the
+        /// caller.
         /// </summary>
         public static DataTable ImportMasterBulkDataToTable(bool importMaster, DateTime RptDate, int MST_FLAGE, string SubType)
         {
@@ -370,9 +370,7 @@ namespace CommonClass
             }
             catch (Exception ex)
             {
-                // This only formats the exception and then discards it, so the failure is not
-                // reported to the caller.
-                ex.ToString();
+                throw;
             }
 
             return dt;
@@ -516,9 +514,7 @@ namespace CommonClass
             }
             catch (Exception ex)
             {
-                // Failures are swallowed, so the caller gets back whatever rows were loaded,
-                // possibly none, together with the last status value.
-                ex.ToString();
+                throw;
             }
 
             return (dt, result_status);
