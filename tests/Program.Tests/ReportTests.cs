@@ -64,7 +64,8 @@ namespace LODR.Tests
             HttpClient client = await SignedIn(_factory);
             int draft = Transaction(A, B, "Rent", 10, new DateTime(2041, 1, 5), null, null, null, null, null, 0);
 
-            Assert.Equal("Validation Error!", (string)(await Report(client, 1))["message"]);
+            ExcelWorksheet drafts = await Sheet(client, $"/Report/LoadReportsList?{Period}&RptType=1");
+            Assert.Equal(("SR_NO", draft.ToString()), (drafts.Cells[1, 1].Text, drafts.Cells[2, 1].Text));
             Execute("UPDATE TBL_RELATED_PARTY_DETAILS SET RECORD_STATUS = 1 WHERE SR_NO = :s", ("s", draft));
 
             Assert.Equal(new[] { sale, reverse, bonus, draft }, await Mine(client, 1));

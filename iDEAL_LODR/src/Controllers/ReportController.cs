@@ -306,8 +306,7 @@ namespace iDEAL_LODR.Controllers
                     else
                     {
                         logger.Information("Validation error encountered for report type={RptType}, exporting for review", RptType);
-                        ExportToExcelValidation(dt);
-                        return Json(new { success = false, message = "Validation Error!", role = role2 });
+                        return ExportToExcelValidation(dt);
                     }
                 }
             }
