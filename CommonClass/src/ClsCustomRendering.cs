@@ -1120,6 +1120,10 @@ td:first-child {
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["DateOfNPA"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["DatefromwhichRestructuring"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["BorrowerClassifiedasFraudWilfullDefault"].ToString() + "</td>");
+                // A column that the rows hold no value for gets an empty cell, so each value stays under its heading.
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
 
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["NPADueToForeignCountryRegulation"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["SpecialMentionAccountsSMA"].ToString() + "</td>");
@@ -1129,6 +1133,11 @@ td:first-child {
 
 
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["DateOfAddmissionInNCLT"].ToString() + "</td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
 
 
 
@@ -1149,6 +1158,7 @@ td:first-child {
 
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["AmountEligiblefornettingfromFundedExposure"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["FundedCreditExposure"].ToString() + "</td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
 
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["LimitSanctionedNonFunded"].ToString() + "</td>");
 
@@ -1164,14 +1174,17 @@ td:first-child {
 
 
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["AmountEligiblefornettingfromNonFundedExposure"].ToString() + "</td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["TotalLimitSanctionedtotheBorrower"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["TotalAmountOutstandingFundedNonFunded"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["OfWhichAdditionalFinance"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["TotalCreditExposure"].ToString() + "</td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["TCEasPerofCapitalFunds"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["TotalInvestmentExposure"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["TotalExposure"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["OfTEForeignCurrencyExposure"].ToString() + "</td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["TEasPerofCapitalFunds"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["OfTEExposurethroughOverseasBranchesofIndianBanks"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["TotalProvisionsHeldForNPAs"].ToString() + "</td>");
@@ -1187,6 +1200,9 @@ td:first-child {
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["BalanceinCurrentAccount"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["Amounttechnicallyprudentially"].ToString() + "</td>");
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("<td>" + row["DateWhenPrudentiallyTechnicallyWrittenOff"].ToString() + "</td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
+                sbLargeBorrowerGroupsIdentifiedDomain.Append("<td></td>");
 
 
                 sbLargeBorrowerGroupsIdentifiedDomain.Append("</tr>");
