@@ -547,8 +547,8 @@ namespace CommonClass
         }
 
         /// <summary>
-        /// RptType 1 calls SP_ACM_REPORTS with a single reporting date and the type. Any other
-        /// value calls SP_ACM_REPORTS_EXPORT with only the output cursor.
+        /// RptType 1 calls SP_ACM_REPORTS and any other value SP_ACM_REPORTS_EXPORT, each with the
+        /// reporting date as both ends of the range and the type.
         /// </summary>
         public static DataTable FetchACMReportsByReportingDateExport(int RptType, DateTime RptDate)
         {
@@ -566,7 +566,8 @@ namespace CommonClass
                         cmd.CommandText = "SP_ACM_REPORTS";
                         cmd.Connection = con;
                         cmd.CommandType = CommandType.StoredProcedure;
-                        cmd.Parameters.Add("RPT", OracleDbType.Date).Value = RptDate;
+                        cmd.Parameters.Add("START_DATE", OracleDbType.Date).Value = RptDate;
+                        cmd.Parameters.Add("END_DATE", OracleDbType.Date).Value = RptDate;
                         cmd.Parameters.Add("RPT_TYPE", OracleDbType.Int32).Value = RptType;
                         cmd.Parameters.Add("REP_AS_PER_TYPE", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
 
@@ -576,6 +577,9 @@ namespace CommonClass
                         cmd.CommandText = "SP_ACM_REPORTS_EXPORT";
                         cmd.Connection = con;
                         cmd.CommandType = CommandType.StoredProcedure;
+                        cmd.Parameters.Add("START_DATE", OracleDbType.Date).Value = RptDate;
+                        cmd.Parameters.Add("END_DATE", OracleDbType.Date).Value = RptDate;
+                        cmd.Parameters.Add("RPT_TYPE", OracleDbType.Int32).Value = RptType;
                         cmd.Parameters.Add("FINAL_DATA", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
 
                     }
